@@ -31,7 +31,7 @@ public class LineInfo
     /// <summary>
     /// Returns the index of the last reel matching from the left, where 0 means only the first
     /// reel. The first reel's symbol sets the match, and a leading wild takes the first non-wild
-    /// symbol after it. Wilds match anything, and bars match any bar. For example, A, wild, A, B
+    /// symbol after it. Wilds match anything, bars any bar and sevens any seven. For example, A, wild, A, B
     /// gives 2.
     /// </summary>
     public int CheckWonDeep(Dictionary<int, MarkInfo[]> table, ref MarkInfo mark, ref int wildMultiple, ref bool anyBar, ref bool anySeven)
@@ -65,7 +65,7 @@ public class LineInfo
             }
             else if (mark.markType == EExtraMarkType.seven && m.markType == EExtraMarkType.seven)
             {
-                anyBar = true;
+                anySeven = true;
                 wonDeep++;
             }
             else

@@ -29,7 +29,20 @@ public class PromoController : MonoBehaviour
     {
         FullPath = Application.persistentDataPath + Path.DirectorySeparatorChar + "promo" + Path.DirectorySeparatorChar;
         button_promo.SetActive(false);
+        OnPromoReady += show_button_promo;
+        PromoCacher.OnPromoReady += show_button_promo;
         Init();
+    }
+
+    void OnDestroy()
+    {
+        OnPromoReady -= show_button_promo;
+        PromoCacher.OnPromoReady -= show_button_promo;
+    }
+
+    private void show_button_promo()
+    {
+        button_promo.SetActive(true);
     }
 
     public void Init()

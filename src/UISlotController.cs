@@ -240,7 +240,7 @@ public class UISlotController : MonoBehaviour
 
     World.player.upload_last_bet();
 
-    m_slot.Spin(m_player.get_last_bet(), m_player.get_last_bet_lines(), barabans);
+    m_slot.Spin(m_player.get_last_bet(), m_player.get_last_bet_lines(), barabans, 2f);
 
     if (OnSpinEvent != null) OnSpinEvent();
 

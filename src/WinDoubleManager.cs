@@ -112,6 +112,11 @@ public class WinDoubleManager : MonoBehaviour
         tp.callWhenFinished = "showParcticles";
     }
 
+  void showParcticles()
+  {
+    ps.startColor = Color.white;
+  }
+
   void start_blink_color()
   {
     int b = Random.Range(0, 2);

@@ -1,0 +1,9 @@
+public enum EExtraMarkType
+{
+    mark,
+    wild,
+    scatter,
+    bonus,
+    bar,
+    seven
+}

@@ -1,0 +1,20 @@
+public enum EGameWindow
+{
+    wnd_invalid,
+    wnd_settings,
+    wnd_big_win,
+    wnd_mega_win,
+    wnd_bonus,
+    wnd_bonus_game,
+    wnd_connection_lost,
+    wnd_error,
+    wnd_free_spin_animation,
+    wnd_level_up,
+    wnd_no_internet,
+    wnd_notification,
+    wnd_open_new_game,
+    wnd_out_of_coins,
+    wnd_promo,
+    wnd_rate_us,
+    wnd_wheel_fortune
+}

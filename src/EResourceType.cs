@@ -1,0 +1,7 @@
+public enum EResourceType
+{
+    texture,
+    material,
+    atlas,
+    sound
+}

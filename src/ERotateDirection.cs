@@ -1,0 +1,8 @@
+public enum ERotateDirection
+{
+    None,
+    Down,
+    Up,
+    Left,
+    Right
+}

@@ -1,0 +1,7 @@
+public enum EScreen
+{
+    invalid,
+    login,
+    lobby,
+    slots
+}

@@ -1,0 +1,6 @@
+public enum ETweenType
+{
+    window_show,
+    window_hide,
+    elemet_win
+}

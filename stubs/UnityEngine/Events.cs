@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Events (the UnityAction delegates) and the UnityEngine.UI namespace,
+// which the scripts name in a using directive but take nothing from.
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+}
+
+namespace UnityEngine.UI
+{
+    internal static class NamespacePlaceholder { }
+}

@@ -1,0 +1,247 @@
+// Stand-in for UnityEngine's device services: Application (reachability and the data folder are settings the
+// host sets), PlayerPrefs (a JSON file in persistentDataPath), SystemInfo, Debug (lines on Console.Out),
+// Input (keys the host presses), JsonUtility.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public static class Application
+    {
+        static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        static string dataPath;
+
+        /// <summary>Host API: raised by the internetReachability setter when the value changes.</summary>
+        public static event Action reachabilityChanged;
+
+        public static NetworkReachability internetReachability
+        {
+            get { return reachability; }
+            set
+            {
+                if (reachability == value) return;
+                reachability = value;
+                reachabilityChanged?.Invoke();
+            }
+        }
+
+        /// <summary>Default &lt;current dir&gt;/data; created when missing.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (dataPath == null) persistentDataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
+                return dataPath;
+            }
+            set
+            {
+                dataPath = Path.GetFullPath(value);
+                Directory.CreateDirectory(dataPath);
+            }
+        }
+
+        public static bool isPlaying { get { return true; } }
+    }
+
+    /// <summary>Kept in &lt;persistentDataPath&gt;/playerprefs.json, written on every change, reloaded when the path changes.</summary>
+    public static class PlayerPrefs
+    {
+        class Store
+        {
+            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+        }
+
+        static readonly object gate = new object();
+        static string loadedFrom;
+        static Store store;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
+
+        static Store Current
+        {
+            get
+            {
+                string file = FilePath;
+                if (file != loadedFrom)
+                {
+                    loadedFrom = file;
+                    store = File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file)) : new Store();
+                }
+                return store;
+            }
+        }
+
+        public static int GetInt(string key, int defaultValue = 0) { lock (gate) return Current.ints.TryGetValue(key, out int v) ? v : defaultValue; }
+        public static float GetFloat(string key, float defaultValue = 0f) { lock (gate) return Current.floats.TryGetValue(key, out float v) ? v : defaultValue; }
+        public static string GetString(string key, string defaultValue = "") { lock (gate) return Current.strings.TryGetValue(key, out string v) ? v : defaultValue; }
+
+        public static void SetInt(string key, int value) { Change(s => { Remove(s, key); s.ints[key] = value; }); }
+        public static void SetFloat(string key, float value) { Change(s => { Remove(s, key); s.floats[key] = value; }); }
+        public static void SetString(string key, string value) { Change(s => { Remove(s, key); s.strings[key] = value ?? ""; }); }
+
+        public static bool HasKey(string key)
+        {
+            lock (gate) return Current.ints.ContainsKey(key) || Current.floats.ContainsKey(key) || Current.strings.ContainsKey(key);
+        }
+
+        public static void DeleteKey(string key) { Change(s => Remove(s, key)); }
+        public static void DeleteAll() { Change(s => { s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); }); }
+        public static void Save() { Change(s => { }); }
+
+        static void Remove(Store s, string key)
+        {
+            s.ints.Remove(key);
+            s.floats.Remove(key);
+            s.strings.Remove(key);
+        }
+
+        static void Change(Action<Store> change)
+        {
+            lock (gate)
+            {
+                change(Current);
+                File.WriteAllText(loadedFrom, JsonSerializer.Serialize(store));
+            }
+        }
+    }
+
+    public static class SystemInfo
+    {
+        static readonly object gate = new object();
+
+        /// <summary>A random id kept in &lt;persistentDataPath&gt;/device_id, so it is stable for that folder.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string file = Path.Combine(Application.persistentDataPath, "device_id");
+                lock (gate)
+                {
+                    if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+                    return File.ReadAllText(file).Trim();
+                }
+            }
+        }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogWarning(object message) { Console.Out.WriteLine("[warning] " + Text(message)); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogError(object message) { Console.Out.WriteLine("[error] " + Text(message)); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogException(Exception exception) { Console.Out.WriteLine("[exception] " + exception); }
+        static string Text(object message) { return message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture); }
+    }
+
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+
+        /// <summary>Host API: the key counts as pressed during the next frame only.</summary>
+        public static void PressKey(KeyCode key) { lock (pressed) pressed.Add(key); }
+
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+
+        internal static void NextFrame()
+        {
+            lock (pressed)
+            {
+                down.Clear();
+                down.UnionWith(pressed);
+                pressed.Clear();
+            }
+        }
+    }
+
+    /// <summary>ToJson writes the public (and [SerializeField]) fields, as Unity does; ints stay ints.</summary>
+    public static class JsonUtility
+    {
+        public static string ToJson(object obj)
+        {
+            if (obj == null) return "";
+            var sb = new StringBuilder();
+            Write(sb, obj, obj.GetType());
+            return sb.ToString();
+        }
+
+        static void Write(StringBuilder sb, object v, Type t)
+        {
+            if (t == typeof(string)) { Quote(sb, (string)v ?? ""); return; }
+            if (t == typeof(bool)) { sb.Append((bool)v ? "true" : "false"); return; }
+            if (t.IsEnum) { sb.Append(Convert.ToInt64(v, CultureInfo.InvariantCulture)); return; }
+            if (t == typeof(float)) { sb.Append(((float)v).ToString("R", CultureInfo.InvariantCulture)); return; }
+            if (t == typeof(double)) { sb.Append(((double)v).ToString("R", CultureInfo.InvariantCulture)); return; }
+            if (t.IsPrimitive || t == typeof(decimal)) { sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture)); return; }
+            if (v is IList list)
+            {
+                Type et = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object);
+                sb.Append('[');
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (i > 0) sb.Append(',');
+                    Write(sb, list[i], list[i]?.GetType() ?? et);
+                }
+                sb.Append(']');
+                return;
+            }
+            if (v == null && t.IsClass && t.GetConstructor(Type.EmptyTypes) == null) { sb.Append("{}"); return; }
+            if (v == null) v = Activator.CreateInstance(t);
+            sb.Append('{');
+            bool first = true;
+            var chain = new List<Type>();
+            for (Type c = t; c != null && c != typeof(object); c = c.BaseType) chain.Insert(0, c);
+            foreach (Type c in chain)
+            {
+                foreach (FieldInfo f in c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
+                    if (typeof(IDictionary).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (!first) sb.Append(',');
+                    first = false;
+                    Quote(sb, f.Name);
+                    sb.Append(':');
+                    Write(sb, f.GetValue(v), f.FieldType);
+                }
+            }
+            sb.Append('}');
+        }
+
+        static void Quote(StringBuilder sb, string s)
+        {
+            sb.Append('"');
+            foreach (char ch in s)
+            {
+                switch (ch)
+                {
+                    case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
+                    case '\n': sb.Append("\\n"); break;
+                    case '\r': sb.Append("\\r"); break;
+                    case '\t': sb.Append("\\t"); break;
+                    default:
+                        if (ch < ' ') sb.Append("\\u").Append(((int)ch).ToString("x4"));
+                        else sb.Append(ch);
+                        break;
+                }
+            }
+            sb.Append('"');
+        }
+    }
+}
