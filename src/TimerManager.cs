@@ -71,7 +71,7 @@ public class TimerManager : MonoBehaviour
             bool expired = World.player.get_next_bonus_time() <= timeNow;
             if (expired && !bonus_expired)
             {
-                
+                OnTimerExpire(ETimer.bonus);
             }
             bonus_expired = expired;
         }

@@ -58,7 +58,7 @@ public class WindowManager : MonoBehaviour
 
     public static void show_windows_list(Action on_closed)
     {
-        on_list_closed = on_closed; on_closed();
+        on_list_closed = on_closed;
         if (list_window == null || list_window.windowBase == null)
         {
             show_next();

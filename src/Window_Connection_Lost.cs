@@ -67,7 +67,7 @@ public class Window_Connection_Lost : WindowBase
     public override void OnWindowClose()
     {
         base.OnWindowClose();
-        if (false)
+        if (!left && close != null)
         {
             close();
         }

@@ -55,7 +55,7 @@ public class Window_Wheel_Fortune : WindowBase
         float prize = prizes[sector];
         labelPrize.text = string.Format("{0:0.##}", prize);
         yield return new WaitForSeconds(1f);
-        if (false)
+        if (from_bonus)
         {
             BonusByTimerButton.instance.showBonus(true, prize);
         }

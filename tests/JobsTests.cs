@@ -11,8 +11,10 @@ using Xunit;
 /// The jobs of JOBS.md as a player runs them: the example's scene (Scene.Boot), its commands and the
 /// frame loop, from the click that starts a job to what the screen, the log or the database shows.
 /// </summary>
-public class JobsTests
+public class JobsTests : IDisposable
 {
+    public void Dispose() { Directory.CreateDirectory("/tmp/jobs-logs"); File.WriteAllText("/tmp/jobs-logs/" + DateTime.Now.Ticks + ".log", log.ToString()); }
+
     readonly string data = Path.Combine(Path.GetTempPath(), "jobs-tests", Guid.NewGuid().ToString("N"));
     readonly StringWriter log = new StringWriter();
 
@@ -108,6 +110,171 @@ public class JobsTests
         }
     }
 
+    static string Db(params string[] path)
+    {
+        System.Text.Json.Nodes.JsonNode node = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "database.json")));
+        foreach (string key in path)
+        {
+            node = node?[key];
+        }
+        return node?.ToString();
+    }
+
+    /// <summary>
+    /// Plays the bonus game that opened (the card game or the wheel) to its end.
+    /// </summary>
+    static void PlayBonusGame()
+    {
+        if (Window() == "wnd_bonus_game")
+        {
+            Run("click card_1", "wait 0.5");
+            Assert.False(Get<Collider>("card_2").enabled);
+            Run("wait 3");
+        }
+        else
+        {
+            Assert.Equal("wnd_wheel_fortune", Window());
+            Run("click wheel_spin", "wait 7");
+        }
+        Assert.Null(Window());
+    }
+
+    [Fact]
+    public void Guest_sign_in_writes_a_new_record_and_the_next_guest_sign_in_loads_it()
+    {
+        Run("click guest");
+        List<float> bar = new List<float>();
+        HashSet<string> status = new HashSet<string>();
+        while (Screen() == EScreen.login && Time.time < 30)
+        {
+            Run("wait 0.05");
+            if (Screen() == EScreen.login)
+            {
+                bar.Add(Get<UISlider>("loading_bar").value);
+                status.Add(Text("status"));
+            }
+        }
+        Assert.Equal(EScreen.lobby, Screen());
+        // It only rises, through the stages' floors (0.66 gives way to 0.77 in the same frame).
+        Assert.Equal(bar.OrderBy(v => v), bar);
+        Assert.Subset(new HashSet<float>(bar), new HashSet<float> { 0.33f, 0.77f, 0.88f, 1f });
+        Assert.True(status.Count >= 2);
+        Assert.Equal("1000", Db("users", SystemInfo.deviceUniqueIdentifier, "money"));
+
+        // The bonus ready for a new player is taken, so the record changes; the next start reads it.
+        Run("click bonus", "wait 6");
+        Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
+        World.instance.auth.SignOut();
+        Boot();
+        Assert.Equal(1000f, P.get_monets());
+        Guest();
+        Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
+        Assert.Equal(1, P.get_bonus_counter());
+    }
+
+    [Fact]
+    public void A_first_Facebook_sign_in_takes_the_guest_progress_links_the_device_and_pays_the_bonus()
+    {
+        Slots();
+        Run("click spin", "wait 5");
+        float guest = P.get_monets();
+        World.instance.auth.SignOut();
+        Boot();
+
+        Run("click facebook", "wait 12");
+        Assert.Equal(EScreen.lobby, Screen());
+        Assert.Equal("wnd_bonus", Window());
+        Assert.Contains("1000", Text("message"));
+        Assert.Equal(guest + 1000, P.get_monets(), 3);
+        string fb = World.user.UserId;
+        Assert.False(World.user.IsAnonymous);
+        Assert.Equal(fb, Db("users", SystemInfo.deviceUniqueIdentifier, "facebook_user"));
+        Assert.Equal((double)(guest + 1000), double.Parse(Db("users", fb, "money")), 2);
+    }
+
+    [Fact]
+    public void Login_failures_cancel_the_loading_and_back_asks_to_exit()
+    {
+        FB.cancelLogin = true;
+        Run("click facebook", "wait 1");
+        Assert.Equal("[u]LATER[/u]", Text("status"));
+        Assert.True(Get<UIButton>("guest").isEnabled);
+
+        Run("click guest", "offline", "wait 1");
+        Assert.Equal("wnd_notification", Window());
+        Run("click leave", "wait 1");
+        Assert.Null(Window());
+        Assert.Equal("[u]LATER[/u]", Text("status"));
+        Assert.True(Get<UIButton>("guest").isEnabled);
+        Assert.Null(World.user);
+
+        Run("back");
+        Assert.Contains("[android] exit dialog", log.ToString());
+        Run("online");
+        Guest();
+    }
+
+    [Fact]
+    public void The_lobby_plays_a_lobby_track_and_its_video_button_follows_the_ads()
+    {
+        Guest();
+        Assert.Contains(AudioSource.playedClips, c => AssetsDownloader.LobbySounds.Contains(c));
+        Assert.False(Get<UIButton>("video").isEnabled);
+        Assert.Contains("video: button off", Commands.Show());
+    }
+
+    [Fact]
+    public void Play_opens_game_1_with_its_downloaded_art_and_sounds()
+    {
+        Slots();
+        Texture2D marks = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+        marks.LoadImage(File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "game1", "MarksAtlas.webp")));
+        Assert.Equal(marks.width, UISlotController.instance.marksAtlas.texture.width);
+        Assert.NotNull(UISlotController.instance.winSprite);
+        Assert.Contains("GameMusic", AudioSource.playedClips);
+        Assert.Equal(5, UISlotController.instance.barabans.Length);
+        Assert.Contains("reel4: ", Commands.Show());
+    }
+
+    [Fact]
+    public void A_game_card_shows_its_lock_downloads_with_progress_stops_and_opens_its_slot()
+    {
+        // A new player at level 3: game 2 is free to download, game 3 locked until level 6.
+        P.set_level(3);
+        Guest();
+        Assert.Equal("6", Text("lock3_level"));
+        Run("click game3", "wait 0.5");
+        Assert.Equal(new Vector3(-40, -191), Commands.Find("info_bar").transform.localPosition);
+        Assert.Empty(AssetsDownloader.DownloadTasks);
+
+        Run("click game2");
+        Assert.True(Commands.Find("progress2").activeInHierarchy);
+        Assert.Equal("stop download", Get<UISprite>("download2").spriteName);
+        Run("click download2");
+        Assert.Empty(AssetsDownloader.DownloadTasks);
+        Assert.Null(Commands.Find("progress2"));
+
+        Run("click game2", "wait 10");
+        Assert.True(World.GetBool("finish_download_2"));
+        Assert.Null(Commands.Find("download2"));
+        Run("click game2", "wait 1");
+        Assert.Equal(EScreen.slots, Screen());
+        Assert.Equal("2", UISlotController.instance.config);
+    }
+
+    [Fact]
+    public void The_ready_bonus_click_pays_and_lights_a_lamp_then_counts_down()
+    {
+        Guest();
+        Assert.Equal("READY", Text("bonus_timer"));
+        Run("click bonus", "wait 6");
+        Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
+        Assert.Equal("Ellipse light on", Get<UISprite>("lamp1").spriteName);
+        Assert.Equal("Ellipse light off", Get<UISprite>("lamp2").spriteName);
+        Assert.StartsWith("02:59:", Text("bonus_timer"));
+        Assert.False(Get<UIButton>("bonus").isEnabled);
+    }
+
     [Fact]
     public void A_spin_charges_the_stake_stops_the_reels_on_the_result_and_pays_the_won_lines()
     {
@@ -131,5 +298,212 @@ public class JobsTests
             Assert.Equal(Enumerable.Repeat(reel.id < 3 ? "cherry" : "lemon", 3), Commands.ReelMarks(reel));
         }
         Assert.Contains("[audio] play cash", log.ToString());
+    }
+
+    [Fact]
+    public void Stop_ends_the_spin_early_once_the_uploads_succeed()
+    {
+        Slots();
+        Rig("plum", "lemon");
+        Run("click spin", "wait 2");
+        Assert.True(UISlotController.isPlaying);
+        Run("wait 3");
+
+        Run("click spin", "wait 0.3");
+        Assert.Equal("STOP", Text("spin_label"));
+        Run("click spin", "wait 1.6");
+        Assert.False(UISlotController.isPlaying);
+        Assert.StartsWith("SPIN", Text("spin_label"));
+        Assert.True(Get<UIButton>("spin").isEnabled);
+    }
+
+    [Fact]
+    public void Auto_spin_from_a_hold_or_the_panel_spins_on_until_a_press_or_back()
+    {
+        Slots();
+        float stake = P.get_last_bet() * P.get_last_bet_lines();
+        Rig("plum", "lemon");
+        Run("press spin", "wait 1.2");
+        Assert.True(UISpinButton.AutoMode);
+        Assert.Contains("auto_label: \"AUTO\"", Commands.Show());
+        Assert.False(Get<Collider>("bet_plus").enabled);
+        Run("release spin", "wait 10");
+        Assert.True(P.get_experience() >= 3 * stake - 0.001f);
+
+        Run("press spin", "release spin", "wait 5");
+        Assert.False(UISpinButton.AutoMode);
+        float spun = P.get_experience();
+        Run("wait 3");
+        Assert.Equal(spun, P.get_experience());
+        Assert.True(Get<Collider>("bet_plus").enabled);
+
+        Run("click auto", "wait 0.5", "click auto_25", "wait 0.5");
+        Assert.True(UISpinButton.AutoMode);
+        Assert.Null(Commands.Find("auto_panel"));
+        Run("back", "wait 5");
+        Assert.False(UISpinButton.AutoMode);
+        Assert.Equal(EScreen.slots, Screen());
+    }
+
+    [Fact]
+    public void A_spin_beyond_the_balance_opens_out_of_coins_and_is_cancelled()
+    {
+        Slots();
+        P.set_monets(0.05f);
+        Run("click spin", "wait 0.5");
+        Assert.Equal("wnd_out_of_coins", Window());
+        Assert.False(UISlotController.isPlaying);
+        Assert.Equal(0.05f, P.get_monets());
+        Assert.True(Get<UIButton>("spin").isEnabled);
+        Run("back", "wait 1");
+        Assert.Null(Window());
+        Assert.Equal(EScreen.slots, Screen());
+    }
+
+    [Fact]
+    public void Wins_praise_or_open_the_big_or_mega_win_window_by_their_size()
+    {
+        Slots();
+        Run("click lines_max");
+        Rig("cherry", "cherry", "cherry", "lemon");
+        Run("click spin", "wait 5");
+        Assert.Contains(UISlotController.instance.feedbackLabel.text, UISlotController.feedbackClipNames.Select(n => n.Replace('_', ' ').ToUpper()));
+        Assert.Null(Window());
+
+        Rig("orange");
+        Run("click spin", "wait 5");
+        Assert.Equal("wnd_big_win", Window());
+        Run("click ok", "wait 1");
+        Rig("seven_blue");
+        Run("click spin", "wait 5");
+        Assert.Equal("wnd_mega_win", Window());
+    }
+
+    [Fact]
+    public void Reaching_level_3_resets_the_bet_and_lines_and_opens_game_2_once_downloaded()
+    {
+        Slots();
+        P.set_level(2);
+        P.set_experience(GameData.experience_for_levelup(2) - 0.01f);
+        Rig("plum", "lemon");
+        Run("click spin", "wait 5");
+        Assert.Equal(3, P.get_level());
+        Assert.Equal(GameData.max_bet(3), P.get_last_bet());
+        Assert.Equal(GameData.max_lines(3), P.get_last_bet_lines());
+        Assert.Equal("wnd_level_up", Window());
+
+        Run("click ok", "wait 1");
+        Assert.Equal("wnd_open_new_game", Window());
+        Assert.Equal("GAME 2", Text("message"));
+        Run("click open_game", "wait 12");
+        Assert.True(World.GetBool("finish_download_2"));
+        Assert.Equal(EScreen.slots, Screen());
+        Assert.Equal("2", UISlotController.instance.config);
+    }
+
+    [Fact]
+    public void Three_scatters_grant_free_spins_that_are_not_charged_and_lock_the_bet()
+    {
+        Slots();
+        Rig("scatter");
+        Run("click spin", "wait 5");
+        Assert.Equal("wnd_free_spin_animation", Window());
+        Assert.Equal(GameData.free_spins_count.ToString(), Text("free_spins_won"));
+        Run("click ok", "wait 1");
+        Assert.Equal(GameData.free_spins_count, P.get_free_spins_count());
+        Assert.Equal(1.15f, Commands.Find("SoundManager").GetComponent<AudioSource>().pitch);
+
+        Rig("plum", "lemon");
+        float coins = P.get_monets();
+        Run("click spin", "wait 5");
+        Assert.Equal(coins, P.get_monets());
+        Assert.Equal(GameData.free_spins_count - 1, P.get_free_spins_count());
+        Assert.Equal("free:" + (GameData.free_spins_count - 1), Text("spin_count"));
+        Assert.Equal("FREE SPINS x" + (GameData.free_spins_count - 1), Text("free_spins_label"));
+        Assert.False(Get<Collider>("bet_plus").enabled);
+    }
+
+    [Fact]
+    public void Bonus_marks_spin_the_later_reels_longer_and_open_a_bonus_game_that_pays()
+    {
+        Slots();
+        Rig("plum", "bonus", "bonus", "plum");
+        Run("click spin", "wait 5");
+        Assert.Contains("bonus_rotation", AudioSource.playedClips);
+        float coins = P.get_monets();
+        PlayBonusGame();
+        Assert.True(P.get_monets() > coins);
+    }
+
+    [Fact]
+    public void A_failed_spin_upload_returns_to_login_which_still_signed_in_loads_again()
+    {
+        Slots();
+        string db = Path.Combine(Application.persistentDataPath, "database.json");
+        string saved = File.ReadAllText(db);
+        File.Delete(db);
+        Directory.CreateDirectory(db);
+        Run("click spin", "wait 1");
+        Assert.Equal("wnd_error", Window());
+        Directory.Delete(db);
+        File.WriteAllText(db, saved);
+
+        Run("click ok", "wait 0.1");
+        Assert.Equal(EScreen.login, Screen());
+        Assert.False(Get<UIButton>("guest").isEnabled);
+        Run("wait 12");
+        Assert.Equal(EScreen.lobby, Screen());
+    }
+
+    [Fact]
+    public void Offline_while_spinning_shows_connection_lost_where_retry_resumes_and_leave_goes_to_login()
+    {
+        Slots();
+        float coins = P.get_monets();
+        Run("offline", "click spin", "wait 0.5");
+        Assert.Equal("wnd_connection_lost", Window());
+        Run("online", "click retry", "wait 5");
+        Assert.False(UISlotController.isPlaying);
+        Assert.Null(Window());
+
+        Run("offline", "click spin", "wait 0.5", "click leave", "wait 0.5");
+        Assert.Equal(EScreen.login, Screen());
+    }
+
+    [Fact]
+    public void Back_goes_from_the_slots_to_the_lobby_and_from_the_lobby_asks_to_exit()
+    {
+        Slots();
+        Run("back", "wait 1");
+        Assert.Equal(EScreen.lobby, Screen());
+        Run("back", "wait 1");
+        Assert.Equal(EScreen.lobby, Screen());
+        Assert.Contains("[android] exit dialog", log.ToString());
+    }
+
+    [Fact]
+    public void The_QA_panel_buttons_do_what_they_say()
+    {
+        Slots();
+        foreach (string win in new[] { "big_win", "mega_win", "rate_us" })
+        {
+            Run("click qa_" + win, "wait 1");
+            Assert.Equal("wnd_" + win, Window());
+            Run("click ok", "wait 1");
+        }
+        Run("click qa_feedback", "wait 0.5");
+        Assert.Equal("BRAVO", Text("feedback"));
+        Run("click qa_bonus_game", "wait 1");
+        float coins = P.get_monets();
+        PlayBonusGame();
+        Assert.True(P.get_monets() > coins);
+
+        Run("click qa_level_up", "wait 0.1");
+        Assert.Equal(GameData.experience_for_levelup(1), P.get_experience());
+        Run("click qa_all_boosters", "click qa_special_bonus", "wait 6");
+        Assert.Equal(EScreen.lobby, Screen());
+        Assert.Contains("sfx_alchemy_game_over", AudioSource.playedClips);
+        Run("click qa_wheel", "wait 1");
+        Assert.Equal("wnd_wheel_fortune", Window());
     }
 }
