@@ -28,7 +28,7 @@ public static class Program
 /// </summary>
 public class Pointer : MonoBehaviour
 {
-    internal static Action pending;
+    public static Action pending;
 
     void Update()
     {
@@ -130,7 +130,8 @@ public static class Commands
 
     /// <summary>
     /// The current screen and window, the player's numbers, then by object name each active
-    /// label's text, button state, slider value, lamp sprite and reel marks.
+    /// label's text, slider value, lamp sprite and reel marks, then the buttons that take a click and
+    /// those that refuse it.
     /// </summary>
     public static string Show()
     {
@@ -147,14 +148,18 @@ public static class Commands
                 "player: coins {0:0.##}  level {1}  experience {2:0.##}  bet {3:0.##} x {4} lines  free spins {5}",
                 p.get_monets(), p.get_level(), p.get_experience(), p.get_last_bet(), p.get_last_bet_lines(), p.get_free_spins_count()));
         }
+        List<string> on = new List<string>();
+        List<string> off = new List<string>();
         foreach (GameObject root in roots)
         {
-            Describe(root.transform, s);
+            Describe(root.transform, s, on, off);
         }
+        s.AppendLine("  buttons on: " + string.Join(" ", on));
+        s.AppendLine("  buttons off: " + string.Join(" ", off));
         return s.ToString();
     }
 
-    static void Describe(Transform t, StringBuilder s)
+    static void Describe(Transform t, StringBuilder s, List<string> on, List<string> off)
     {
         GameObject go = t.gameObject;
         if (!go.activeInHierarchy)
@@ -173,7 +178,7 @@ public static class Commands
         }
         if (go.GetComponent<UIButton>() != null || go.GetComponent<Collider>() != null)
         {
-            s.AppendLine("  " + go.name + ": button " + (Enabled(go) ? "on" : "off"));
+            (Enabled(go) ? on : off).Add(go.name);
         }
         else if (sprite != null && !(sprite is UIBarabanSprite) && !string.IsNullOrEmpty(sprite.spriteName))
         {
@@ -190,7 +195,7 @@ public static class Commands
         }
         foreach (Transform child in t)
         {
-            Describe(child, s);
+            Describe(child, s, on, off);
         }
     }
 

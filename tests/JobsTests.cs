@@ -11,10 +11,8 @@ using Xunit;
 /// The jobs of JOBS.md as a player runs them: the example's scene (Scene.Boot), its commands and the
 /// frame loop, from the click that starts a job to what the screen, the log or the database shows.
 /// </summary>
-public class JobsTests : IDisposable
+public class JobsTests
 {
-    public void Dispose() { Directory.CreateDirectory("/tmp/jobs-logs"); File.WriteAllText("/tmp/jobs-logs/" + DateTime.Now.Ticks + ".log", log.ToString()); }
-
     readonly string data = Path.Combine(Path.GetTempPath(), "jobs-tests", Guid.NewGuid().ToString("N"));
     readonly StringWriter log = new StringWriter();
 
@@ -220,7 +218,7 @@ public class JobsTests : IDisposable
         Guest();
         Assert.Contains(AudioSource.playedClips, c => AssetsDownloader.LobbySounds.Contains(c));
         Assert.False(Get<UIButton>("video").isEnabled);
-        Assert.Contains("video: button off", Commands.Show());
+        Assert.Matches("buttons off: .*\\bvideo\\b", Commands.Show());
     }
 
     [Fact]
@@ -459,7 +457,7 @@ public class JobsTests : IDisposable
     public void Offline_while_spinning_shows_connection_lost_where_retry_resumes_and_leave_goes_to_login()
     {
         Slots();
-        float coins = P.get_monets();
+        Rig("plum", "lemon");
         Run("offline", "click spin", "wait 0.5");
         Assert.Equal("wnd_connection_lost", Window());
         Run("online", "click retry", "wait 5");

@@ -56,7 +56,8 @@ public class ManagersTests
         WindowManager.add_window_to_show_list(EGameWindow.wnd_level_up);
         WindowManager.add_window_to_show_list(EGameWindow.wnd_rate_us);
         UnityEngine.Random.InitState(1);
-        UISpinButton.instance.AutoSpinMode();
+        // Inside a frame, as a hold would: the spin's upload continuations then run on the frame loop.
+        Pointer.pending = UISpinButton.instance.AutoSpinMode;
         EngineLoop.Run(6f);
 
         foreach (EGameWindow type in new[] { EGameWindow.wnd_level_up, EGameWindow.wnd_rate_us })

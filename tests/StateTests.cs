@@ -134,6 +134,7 @@ public class StateTests
     static UISlotController SlotScreen()
     {
         Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "game1"));
+        UISpinButton.AutoMode = false;
         Scene.Boot(Application.persistentDataPath);
         World.AnonymousRealUserId = "guest";
         ScreenManager.load_screen(EScreen.slots, 1);
@@ -163,6 +164,7 @@ public class StateTests
         EngineLoop.Tick(0.05f);
         Assert.True(slot.isUploadSucceed);
         Assert.True(UIBaraban.countTime);
+        // A new player bets on one line.
         Assert.Equal((double)(coins - p.get_last_bet()), Convert.ToDouble(Stored("money")), 3);
         EngineLoop.Run(5f);
 
@@ -172,7 +174,7 @@ public class StateTests
         Assert.True(slot.isUploadSucceed);
         EngineLoop.Run(5f);
 
-        // The count is not thrown off: the next paid spin needs all three again.
+        // Offline the writes wait, and the stop stays locked until they are done.
         p.set_free_spins_count(0, true);
         Application.internetReachability = NetworkReachability.NotReachable;
         Assert.Equal(3, Spin(slot));
