@@ -14,13 +14,7 @@ public class HelpersTests
 {
     public HelpersTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "helpers-tests", Guid.NewGuid().ToString("N"));
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        EngineLoop.Reset();
-        World.player = new Player();
-        World.AnonymousRealUserId = "guest";
-        UIBaraban.countTime = true;
-        CardDeckInterface.isListenInput = true;
+        Fresh.Start("helpers-tests");
         SlotConfig.OnSlotConfig -= NoListener;
         SlotConfig.OnSlotConfig += NoListener;
     }

@@ -17,15 +17,8 @@ public class ManagersTests
 {
     public ManagersTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "managers-tests", Guid.NewGuid().ToString("N"));
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        EngineLoop.Reset();
+        Fresh.Start("managers-tests");
         FirebaseAuth.DefaultInstance.SignOut();
-        World.player = new Player();
-        World.AnonymousRealUserId = "guest";
-        UISpinButton.m_autoMode = false;
-        UIBaraban.countTime = true;
-        CardDeckInterface.isListenInput = true;
         TimerManager.timeNow = DateTime.UtcNow;
         Scene.Boot(Application.persistentDataPath);
     }

@@ -14,9 +14,7 @@ public class ScoringTests
     [Fact]
     public void Lines_pay_by_the_marks_the_wilds_and_the_any_bar_table()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "scoring-tests", Guid.NewGuid().ToString("N"));
-        EngineLoop.Reset();
-        World.player = new Player();
+        Fresh.Start("scoring-tests");
         GameObject go = new GameObject("reels");
         go.SetActive(false);
         go.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 1024, 510);

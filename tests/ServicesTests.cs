@@ -13,13 +13,9 @@ public class ServicesTests
 {
     public ServicesTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "services-tests", Guid.NewGuid().ToString("N"));
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        EngineLoop.Reset();
+        Fresh.Start("services-tests");
         StorageServer.Register();
         PromoServer.Register();
-        AssetsDownloader.DownloadTasks.Clear();
-        AssetsDownloader.LobbySounds = new List<string> { "1" };
     }
 
     static void AddDownloader()

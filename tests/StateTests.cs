@@ -15,12 +15,8 @@ public class StateTests
 
     public StateTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "state-tests", Guid.NewGuid().ToString("N"));
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        EngineLoop.Reset();
+        Fresh.Start("state-tests");
         new GameObject("windows").AddComponent<WindowManager>();
-        World.player = new Player();
-        World.AnonymousRealUserId = "guest";
         GameData.max_lines_value = 9;
         TimerManager.timeNow = now;
     }
