@@ -314,7 +314,6 @@ namespace UnityEngine
         Material m_material;
         public bool enabled { get; set; } = true;
         public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Default"))); } set { m_material = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class SpriteRenderer : Renderer
@@ -363,7 +362,6 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float pitch { get; set; } = 1f;
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
 

@@ -17,9 +17,6 @@ namespace UnityEngine
         public static float time { get { return (float)EngineLoop.time; } }
         public static float deltaTime { get { return EngineLoop.deltaTime * timeScale; } }
         public static float unscaledDeltaTime { get { return EngineLoop.deltaTime; } }
-        public static float unscaledTime { get { return (float)EngineLoop.time; } }
-        public static float realtimeSinceStartup { get { return (float)EngineLoop.time; } }
-        public static float timeSinceLevelLoad { get { return (float)EngineLoop.time; } }
         public static int frameCount { get { return EngineLoop.frameCount; } }
         public static float timeScale { get; set; } = 1f;
     }
@@ -127,13 +124,6 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour b in behaviours.ToArray())
                 if (!b.destroyed && b.started && b.isActiveAndEnabled) MonoBehaviour.CallMessage(b, name, null, false);
-        }
-
-        /// <summary>Sends OnApplicationPause(paused) to every active behaviour (host use).</summary>
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour b in behaviours.ToArray())
-                if (!b.destroyed && b.awoken && b.isActiveAndEnabled) MonoBehaviour.CallMessage(b, "OnApplicationPause", paused);
         }
 
         internal static void Register(GameObject go) { objects.Add(go); }

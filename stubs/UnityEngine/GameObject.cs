@@ -59,7 +59,6 @@ namespace UnityEngine
         internal Func<GameObject> prefabBuilder;
 
         public Transform transform { get; private set; }
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
 

@@ -90,14 +90,7 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Change(s => { Remove(s, key); s.floats[key] = value; }); }
         public static void SetString(string key, string value) { Change(s => { Remove(s, key); s.strings[key] = value ?? ""; }); }
 
-        public static bool HasKey(string key)
-        {
-            lock (gate) return Current.ints.ContainsKey(key) || Current.floats.ContainsKey(key) || Current.strings.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key) { Change(s => Remove(s, key)); }
-        public static void DeleteAll() { Change(s => { s.ints.Clear(); s.floats.Clear(); s.strings.Clear(); }); }
-        public static void Save() { Change(s => { }); }
 
         static void Remove(Store s, string key)
         {
