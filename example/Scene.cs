@@ -196,6 +196,19 @@ public static class Scene
         Button(root, "play", screen.on_button_play);
         screen.VideoButton = Button(root, "video", screen.on_button_video);
 
+        // Art loaded by name: the background texture from Resources, the
+        // glow from the cached atlas.
+        GameObject background = Child(root, "lobby_background");
+        background.AddComponent<UITexture>();
+        UITextureDownloader backgroundArt = background.AddComponent<UITextureDownloader>();
+        backgroundArt.texture_name = "lobby_background";
+        backgroundArt.use_transition = true;
+        GameObject glow = Child(root, "lobby_glow");
+        glow.AddComponent<UISprite>();
+        UICachedAtlasDownloader glowArt = glow.AddComponent<UICachedAtlasDownloader>();
+        glowArt.atlas_name = "GameAtlas";
+        glowArt.sprite_name = "shine";
+
         // The timed bonus: the button itself takes NGUI's OnClick.
         GameObject panel = Child(root, "bonus_panel");
         panel.AddComponent<UIPanel>();

@@ -209,7 +209,20 @@ public class JobsTests
         Run("back");
         Assert.Contains("[android] exit dialog", log.ToString());
         Run("online");
+
+        // A failed task: a first Facebook sign-in whose bonus window fails to build makes the last
+        // loading task throw; the error window's OK cancels the loading.
+        FB.cancelLogin = false;
+        Resources.RegisterPrefab("Windows/wnd_bonus", () => throw new InvalidOperationException("broken prefab"));
+        Run("click facebook", "wait 12");
+        Assert.Equal("wnd_error", Window());
+        Run("click ok", "wait 1");
+        Assert.Null(Window());
+        Assert.Equal("[u]LATER[/u]", Text("status"));
+        Assert.Null(World.user);
         Guest();
+        // A new start registers the scene's windows again.
+        Boot();
     }
 
     [Fact]
@@ -271,6 +284,18 @@ public class JobsTests
         Assert.Equal("Ellipse light off", Get<UISprite>("lamp2").spriteName);
         Assert.StartsWith("02:59:", Text("bonus_timer"));
         Assert.False(Get<UIButton>("bonus").isEnabled);
+    }
+
+    [Fact]
+    public void The_promo_button_lists_the_cached_promos_and_a_promo_opens_its_link()
+    {
+        Guest();
+        Run("click promo_button", "wait 1");
+        Assert.Equal("wnd_promo", Window());
+        Assert.Equal(new[] { "Lucky Farm", "Gem Rush", "Poker Night" }, new[] { 1, 2, 3 }.Select(n => Text("promo_" + n)));
+        Assert.Null(Commands.Find("promo_4"));
+        Run("click promo_2");
+        Assert.Contains("[promo] open https://store.example/app/com.example.gemrush", log.ToString());
     }
 
     [Fact]
@@ -479,6 +504,37 @@ public class JobsTests
         Assert.Contains("[android] exit dialog", log.ToString());
     }
 
+    /// <summary>
+    /// SpinCounter's private count: spinAmount is read once per process (spin_ad, else 20).
+    /// </summary>
+    static int Counter(string field)
+    {
+        return (int)typeof(SpinCounter).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+    }
+
+    [Fact]
+    public void An_interstitial_shows_every_spin_ad_spins_unless_ads_are_disabled()
+    {
+        Slots();
+        Rig("plum", "lemon");
+        Func<int> ads = () => log.ToString().Split("[ads] static interstitial").Length;
+        int shown = ads();
+        for (int left = Counter("spinAmount") - Counter("spinNumber"); left > 0; left--)
+        {
+            Assert.Equal(shown, ads());
+            Run("click spin", "wait 4");
+        }
+        Assert.Equal(shown + 1, ads());
+
+        World.SetBool("disable ads", true);
+        for (int i = Counter("spinAmount"); i > 0; i--)
+        {
+            Run("click spin", "wait 4");
+        }
+        Assert.Equal(0, Counter("spinNumber"));
+        Assert.Equal(shown + 1, ads());
+    }
+
     [Fact]
     public void The_QA_panel_buttons_do_what_they_say()
     {
@@ -503,5 +559,34 @@ public class JobsTests
         Assert.Contains("sfx_alchemy_game_over", AudioSource.playedClips);
         Run("click qa_wheel", "wait 1");
         Assert.Equal("wnd_wheel_fortune", Window());
+    }
+
+    [Fact]
+    public void The_lobby_art_loads_from_Resources_else_a_bundle_and_web_images_from_their_server()
+    {
+        Guest();
+        // The placeholder src/Resources/lobby_background.png is 128 x 72.
+        Texture background = Get<UITexture>("lobby_background").mainTexture;
+        Assert.Equal(new[] { 128, 72 }, new[] { background.width, background.height });
+        UISprite glow = Get<UISprite>("lobby_glow");
+        Assert.Equal("GameAtlas", glow.atlas.name);
+        Assert.Equal("shine", glow.spriteName);
+
+        // Not in Resources: the bundle is fetched, fails, and the texture stays empty.
+        GameObject sale = new GameObject("sale");
+        sale.SetActive(false);
+        UITexture missing = sale.AddComponent<UITexture>();
+        sale.AddComponent<UITextureDownloader>().texture_name = "sale";
+        sale.SetActive(true);
+        Assert.NotNull(Commands.Find("saleRes Downloader"));
+        Run("wait 0.2");
+        Assert.Null(Commands.Find("saleRes Downloader"));
+        Assert.Contains("Error load bundle - ", log.ToString());
+        Assert.Null(missing.mainTexture);
+
+        object image = null;
+        WebTextureDownloader.Download("http://" + PromoServer.Host + "/gem_rush.png", (sender, e) => image = sender);
+        Run("wait 0.2");
+        Assert.Equal(256, ((Texture2D)image).width);
     }
 }

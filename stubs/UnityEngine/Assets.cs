@@ -67,7 +67,7 @@ namespace UnityEngine
             foreach (string ext in exts)
             {
                 string file = Path.Combine(Root, path + ext);
-                if (cache.TryGetValue(file, out Object hit)) return hit;
+                if (cache.TryGetValue(file, out Object hit) && hit != null) return hit;
                 if (!File.Exists(file)) continue;
                 byte[] bytes = File.ReadAllBytes(file);
                 string n = Path.GetFileNameWithoutExtension(file);
