@@ -356,12 +356,12 @@ public class Player
     }
 
     /// <summary>
-    /// true: the next bonus is three hours on, and written; false: it is ready now, not written
-    /// (a new record carries it).
+    /// The next bonus is three hours on; save_time also writes it (a new record carries it
+    /// instead).
     /// </summary>
     public void reset_next_bonus_time(bool save_time)
     {
-        next_bonus_time = save_time ? TimerManager.timeNow.AddHours(GameData.bonus_hours) : TimerManager.timeNow;
+        next_bonus_time = TimerManager.timeNow.AddHours(GameData.bonus_hours);
         if (save_time)
         {
             save("next_bonus_time", epoch_seconds(next_bonus_time));

@@ -79,6 +79,14 @@ public class JobsTests
         Assert.Equal(EScreen.lobby, Screen());
     }
 
+    /// <summary>
+    /// Three hours of frames, a second each (the example's `wait 10800` takes 0.05 s frames).
+    /// </summary>
+    static void WaitForBonus()
+    {
+        EngineLoop.Run(GameData.bonus_hours * 3600f, 1f);
+    }
+
     void Slots()
     {
         Guest();
@@ -159,7 +167,9 @@ public class JobsTests
         Assert.True(status.Count >= 2);
         Assert.Equal("1000", Db("users", SystemInfo.deviceUniqueIdentifier, "money"));
 
-        // The bonus ready for a new player is taken, so the record changes; the next start reads it.
+        // The first bonus, ready three hours on, is taken, so the record changes; the next start
+        // reads it.
+        WaitForBonus();
         Run("click bonus", "wait 6");
         Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
         World.instance.auth.SignOut();
@@ -277,6 +287,8 @@ public class JobsTests
     public void The_ready_bonus_click_pays_and_lights_a_lamp_then_counts_down()
     {
         Guest();
+        Assert.StartsWith("02:59:", Text("bonus_timer"));
+        WaitForBonus();
         Assert.Equal("READY", Text("bonus_timer"));
         Run("click bonus", "wait 6");
         Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
