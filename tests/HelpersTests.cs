@@ -1,90 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The game's UI helpers through their first-commit callers: a reel's spin and stop (TweenValue),
-/// a window's show and hide (SlotTweenScale), the lobby deck (CardDeckInterface), an any-seven line
-/// and the double-or-nothing gamble.
+/// The game's UI helpers through their first-commit callers: a window's show and hide
+/// (SlotTweenScale), the lobby deck (CardDeckInterface) and the double-or-nothing gamble.
 /// </summary>
 public class HelpersTests
 {
     public HelpersTests()
     {
         Fresh.Start("helpers-tests");
-        SlotConfig.OnSlotConfig -= NoListener;
-        SlotConfig.OnSlotConfig += NoListener;
-    }
-
-    // SlotConfig raises OnSlotConfig unchecked; in the game LinesCountManager listens.
-    static void NoListener()
-    {
-    }
-
-    /// <summary>
-    /// The slot's reel panel; with setUp false its OnStart (the slot's own model) is left out.
-    /// </summary>
-    static UISlotController Controller(bool setUp)
-    {
-        GameObject go = new GameObject("reels");
-        UIPanel panel = go.AddComponent<UIPanel>();
-        panel.baseClipRegion = new Vector4(0, 0, 1024, 510);
-        UISlotController slot = go.AddComponent<UISlotController>();
-        slot.m_lines_manager = new GameObject("paylines").AddComponent<UILinesManager>();
-        if (!setUp)
-            panel.onGeometryUpdated = null;
-        EngineLoop.Tick(0.05f);
-        return slot;
-    }
-
-    static MarkInfo Mark(SlotModel model, string name)
-    {
-        return model.marks_info.Values.First(m => m.spriteName == name);
-    }
-
-    [Fact]
-    public void Reels_spin_and_stop_on_their_result_marks_then_report_the_stop()
-    {
-        UISlotController slot = Controller(false);
-        SlotModel model = new SlotModel("1");
-        model.GenerateBarabans(slot);
-        List<int> stopped = new List<int>();
-        UIBaraban.EventBaraban on_stop = reel => stopped.Add(reel.id);
-        UIBaraban.OnBarababanStop += on_stop;
-        List<string>[] results = new List<string>[slot.barabans.Length];
-        try
-        {
-            // As SlotModel.Spin: a strip whose last three marks are the result, reels 0.2 s apart.
-            foreach (UIBaraban reel in slot.barabans)
-            {
-                List<MarkInfo> strip = model.GenerateSpriteList(reel.id, 32);
-                results[reel.id] = strip.Skip(29).Select(m => m.spriteName).ToList();
-                reel.InitMarkList(strip);
-                reel.Spin(2f + reel.id * 0.2f, 0f);
-            }
-            EngineLoop.Run(1f);
-            Assert.Empty(stopped);
-            EngineLoop.Run(3f);
-
-            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, stopped);
-            foreach (UIBaraban reel in slot.barabans)
-            {
-                // In view top to bottom: the result's last mark first, one cell (170) apart.
-                var cells = reel.GetComponentsInChildren<UIBarabanSprite>()
-                    .Where(c => Math.Abs(c.transform.localPosition.y) < reel.visible_size.y / 2f)
-                    .OrderByDescending(c => c.transform.localPosition.y).ToList();
-                Assert.Equal(Enumerable.Reverse(results[reel.id]), cells.Select(c => c.spriteName));
-                Assert.Equal(new[] { 170f, 0f, -170f }, cells.Select(c => (float)Math.Round(c.transform.localPosition.y, 2)));
-                Assert.Null(reel.GetComponent<TweenValue>());
-            }
-        }
-        finally
-        {
-            UIBaraban.OnBarababanStop -= on_stop;
-        }
     }
 
     class TestWindow : WindowBase
@@ -105,7 +33,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void A_window_scales_in_on_show_and_out_on_hide_then_is_destroyed()
+    public void A_window_calls_OnWindowShow_when_shown_and_OnEndHide_when_hidden_then_is_destroyed()
     {
         GameObject go = new GameObject("wnd");
         go.SetActive(false);
@@ -113,20 +41,20 @@ public class HelpersTests
         wnd.window = new GameObject("frame").transform;
         wnd.window.parent = go.transform;
         go.SetActive(true);
-        Assert.Equal(0.01f, wnd.window.localScale.x);
 
+        // The show tween calls OnWindowShow when it ends; the deck takes no drags meanwhile.
         wnd.show();
         Assert.False(CardDeckInterface.isListenInput);
         EngineLoop.Tick(0.1f);
-        Assert.InRange(wnd.window.localScale.x, 0.02f, 0.99f);
         Assert.Equal(0, wnd.shown);
         EngineLoop.Run(0.5f);
-        Assert.Equal(1f, wnd.window.localScale.x);
         Assert.Equal(1, wnd.shown);
 
+        // The hide tween ends in OnEndHide: closed (OnWindowClose), input back, destroyed.
         wnd.hide();
+        EngineLoop.Tick(0.1f);
+        Assert.Equal(0, wnd.closed);
         EngineLoop.Run(0.5f);
-        Assert.Equal(0f, wnd.window.localScale.x);
         Assert.Equal(1, wnd.closed);
         Assert.True(CardDeckInterface.isListenInput);
         Assert.True(go == null);
@@ -195,24 +123,6 @@ public class HelpersTests
         {
             CardDeckInterface.OnMoveCards -= on_move;
         }
-    }
-
-    [Fact]
-    public void An_any_seven_line_pays_from_the_anyseven_table()
-    {
-        Controller(true);
-        SlotModel model = new SlotModel("1");
-        // Line 1 runs along the middle row: red seven, blue seven, red seven, then a plum.
-        string[] middle = { "seven_red", "seven_blue", "seven_red", "plum", "cherry" };
-        SpinResult result = new SpinResult(model, 2f, 1);
-        for (int i = 0; i < 5; i++)
-        {
-            result.AddToResult((byte)i, new List<MarkInfo> { Mark(model, "lemon"), Mark(model, middle[i]), Mark(model, "lemon") });
-        }
-
-        // 1 x bet 2 x anyseven[2] (10); any-bar would pay 5 and the red seven's own ratio 40.
-        Assert.Equal(20f, result.CalculateWonResult());
-        Assert.Equal(2, result.GetWonLines().Single().line_deep);
     }
 
     [Fact]

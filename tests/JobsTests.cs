@@ -13,29 +13,22 @@ using Xunit;
 /// </summary>
 public class JobsTests
 {
-    readonly string data = Path.Combine(Path.GetTempPath(), "jobs-tests", Guid.NewGuid().ToString("N"));
     readonly StringWriter log = new StringWriter();
 
     public JobsTests()
     {
         Console.SetOut(log);
-        Boot();
+        Fresh.Start("jobs-tests");
+        Scene.Boot(Application.persistentDataPath);
     }
 
     /// <summary>
-    /// A start of the program on the test's data folder: a new process has fresh statics.
+    /// A new start of the program on the test's data folder.
     /// </summary>
-    void Boot()
+    static void Boot()
     {
-        EngineLoop.Reset();
-        World.player = new Player();
-        AssetsDownloader.DownloadTasks.Clear();
-        AssetsDownloader.LobbySounds = new List<string> { "1" };
-        UISpinButton.AutoMode = false;
-        UIBaraban.countTime = true;
-        CardDeckInterface.isListenInput = true;
-        FB.cancelLogin = false;
-        Scene.Boot(data);
+        Fresh.Restart();
+        Scene.Boot(Application.persistentDataPath);
     }
 
     static void Run(params string[] lines)
@@ -79,41 +72,11 @@ public class JobsTests
         Assert.Equal(EScreen.lobby, Screen());
     }
 
-    /// <summary>
-    /// Three hours of frames, a second each (the example's `wait 10800` takes 0.05 s frames).
-    /// </summary>
-    static void WaitForBonus()
-    {
-        EngineLoop.Run(GameData.bonus_hours * 3600f, 1f);
-    }
-
     void Slots()
     {
         Guest();
         Run("click play", "wait 1");
         Assert.Equal(EScreen.slots, Screen());
-    }
-
-    /// <summary>
-    /// The slot's model (its reel strips), which UISlotController keeps private.
-    /// </summary>
-    static SlotModel Model()
-    {
-        return (SlotModel)typeof(UISlotController).GetField("m_slot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UISlotController.instance);
-    }
-
-    /// <summary>
-    /// Makes every reel strip hold only the given marks, reel by reel (the last one repeats).
-    /// </summary>
-    static void Rig(params string[] marks)
-    {
-        SlotModel model = Model();
-        foreach (BarabanInfo reel in model.barabans_info.Values)
-        {
-            string name = marks[Math.Min(reel.id, marks.Length - 1)];
-            byte id = model.marks_info.Values.First(m => m.spriteName == name).id;
-            reel.marks = Enumerable.Repeat(id, reel.marks.Length).ToArray();
-        }
     }
 
     static string Db(params string[] path)
@@ -126,27 +89,8 @@ public class JobsTests
         return node?.ToString();
     }
 
-    /// <summary>
-    /// Plays the bonus game that opened (the card game or the wheel) to its end.
-    /// </summary>
-    static void PlayBonusGame()
-    {
-        if (Window() == "wnd_bonus_game")
-        {
-            Run("click card_1", "wait 0.5");
-            Assert.False(Get<Collider>("card_2").enabled);
-            Run("wait 3");
-        }
-        else
-        {
-            Assert.Equal("wnd_wheel_fortune", Window());
-            Run("click wheel_spin", "wait 7");
-        }
-        Assert.Null(Window());
-    }
-
     [Fact]
-    public void Guest_sign_in_writes_a_new_record_and_the_next_guest_sign_in_loads_it()
+    public void Guest_sign_in_downloads_game_1_writes_a_new_record_and_the_next_guest_sign_in_loads_it()
     {
         Run("click guest");
         List<float> bar = new List<float>();
@@ -166,11 +110,19 @@ public class JobsTests
         Assert.Subset(new HashSet<float>(bar), new HashSet<float> { 0.33f, 0.77f, 0.88f, 1f });
         Assert.True(status.Count >= 2);
         Assert.Equal("1000", Db("users", SystemInfo.deviceUniqueIdentifier, "money"));
+        // Game 1 was downloaded from Storage on the way: its 16 files, the .png ones kept as .webp.
+        string game = Path.Combine(Application.persistentDataPath, "game1");
+        string[] files = Directory.GetFiles(game).Select(Path.GetFileName).ToArray();
+        Assert.Equal(16, files.Length);
+        Assert.Equal(10, files.Count(f => f.EndsWith(".webp")));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "storage", "1_MarksAtlas.png")),
+            File.ReadAllBytes(Path.Combine(game, "MarksAtlas.webp")));
+        Assert.True(World.GetBool("finish_download_1"));
+        Assert.Empty(AssetsDownloader.DownloadTasks);
 
-        // The first bonus, ready three hours on, is taken, so the record changes; the next start
-        // reads it.
-        WaitForBonus();
-        Run("click bonus", "wait 6");
+        // The first bonus (three hours on) is taken, so the record changes; the next start reads it.
+        TimerManager.timeNow = P.get_next_bonus_time();
+        Run("wait 1", "click bonus", "wait 6");
         Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
         World.instance.auth.SignOut();
         Boot();
@@ -184,6 +136,7 @@ public class JobsTests
     public void A_first_Facebook_sign_in_takes_the_guest_progress_links_the_device_and_pays_the_bonus()
     {
         Slots();
+        Fresh.Rig("plum", "lemon");
         Run("click spin", "wait 5");
         float guest = P.get_monets();
         World.instance.auth.SignOut();
@@ -236,12 +189,22 @@ public class JobsTests
     }
 
     [Fact]
-    public void The_lobby_plays_a_lobby_track_and_its_video_button_follows_the_ads()
+    public void The_lobby_gets_its_tracks_once_plays_one_and_its_video_button_follows_the_ads()
     {
+        string[] tracks = { "1", "2", "3", "4", "5", "6", "7" };
         Guest();
+        Assert.Equal(tracks, AssetsDownloader.LobbySounds.OrderBy(s => s));
+        Assert.Superset(new HashSet<string>(tracks.Skip(1)), new HashSet<string>(ResourcesManager.instance.sounds.Select(c => c.name)));
         Assert.Contains(AudioSource.playedClips, c => AssetsDownloader.LobbySounds.Contains(c));
         Assert.False(Get<UIButton>("video").isEnabled);
         Assert.Matches("buttons off: .*\\bvideo\\b", Commands.Show());
+
+        // The next start takes them from disk: offline, the files stay whole.
+        Boot();
+        Run("offline", "wait 2");
+        Assert.Equal(tracks, AssetsDownloader.LobbySounds.OrderBy(s => s));
+        Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "storage", "7.mp3")),
+            File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "music", "7.mp3")));
     }
 
     [Fact]
@@ -284,30 +247,33 @@ public class JobsTests
     }
 
     [Fact]
-    public void The_ready_bonus_click_pays_and_lights_a_lamp_then_counts_down()
+    public void The_promo_list_is_cached_the_promo_button_lists_it_and_a_promo_opens_its_link()
     {
+        int ready = 0;
+        Action count = () => ready++;
+        PromoCacher.OnPromoReady += count;
         Guest();
-        Assert.StartsWith("02:59:", Text("bonus_timer"));
-        WaitForBonus();
-        Assert.Equal("READY", Text("bonus_timer"));
-        Run("click bonus", "wait 6");
-        Assert.Equal(1000 + GameData.bonus_coins, P.get_monets());
-        Assert.Equal("Ellipse light on", Get<UISprite>("lamp1").spriteName);
-        Assert.Equal("Ellipse light off", Get<UISprite>("lamp2").spriteName);
-        Assert.StartsWith("02:59:", Text("bonus_timer"));
-        Assert.False(Get<UIButton>("bonus").isEnabled);
-    }
+        // The game's own entry among the dev apps is left out.
+        Assert.Equal(new[] { "1__Lucky Farm.data", "2__Gem Rush.data", "3__Poker Night.data" },
+            Directory.GetFiles(PromoController.FullPath).Select(Path.GetFileName).OrderBy(f => f));
+        Assert.Equal("https://store.example/app/com.example.poker False com.example.poker dev_app", PlayerPrefs.GetString("3__Poker Night.data"));
+        Assert.Equal(15, PlayerPrefs.GetInt(Player.AD_EVERY_SPIN));
+        Assert.Equal(3, PlayerPrefs.GetInt(PromoController.REQUEST_SIZE_KEY));
+        Assert.Equal(1, PlayerPrefs.GetInt(PromoController.HAS_NEW_APPS));
 
-    [Fact]
-    public void The_promo_button_lists_the_cached_promos_and_a_promo_opens_its_link()
-    {
-        Guest();
         Run("click promo_button", "wait 1");
         Assert.Equal("wnd_promo", Window());
         Assert.Equal(new[] { "Lucky Farm", "Gem Rush", "Poker Night" }, new[] { 1, 2, 3 }.Select(n => Text("promo_" + n)));
         Assert.Null(Commands.Find("promo_4"));
         Run("click promo_2");
         Assert.Contains("[promo] open https://store.example/app/com.example.gemrush", log.ToString());
+
+        // With a fresh cache the next lobby shows the button with no new request.
+        Run("back", "wait 1", "click play", "wait 1", "back", "wait 1");
+        PromoCacher.OnPromoReady -= count;
+        Assert.Equal(EScreen.lobby, Screen());
+        Assert.Equal(1, ready);
+        Assert.NotNull(Commands.Find("promo_button"));
     }
 
     [Fact]
@@ -317,12 +283,17 @@ public class JobsTests
         Run("click lines_max", "click bet_max");
         float coins = P.get_monets();
         float stake = P.get_last_bet() * P.get_last_bet_lines();
-        Rig("cherry", "cherry", "cherry", "lemon");
+        Fresh.Rig("cherry", "cherry", "cherry", "lemon");
+        List<int> stopped = new List<int>();
+        UIBaraban.EventBaraban on_stop = reel => stopped.Add(reel.id);
+        UIBaraban.OnBarababanStop += on_stop;
 
         Run("click spin", "wait 0.2");
         Assert.Equal(coins - stake, P.get_monets(), 3);
         Assert.Equal(stake, P.get_experience(), 3);
         Run("wait 5");
+        UIBaraban.OnBarababanStop -= on_stop;
+        Assert.Equal(new[] { 0, 1, 2, 3, 4 }, stopped);
 
         // Three cherries on each of the 5 lines: 5 x bet each.
         float win = 5 * 5 * P.get_last_bet();
@@ -330,7 +301,11 @@ public class JobsTests
         Assert.Equal(win.ToString("0.##"), Text("win"));
         foreach (UIBaraban reel in UISlotController.instance.barabans)
         {
+            // The result in view, one cell (170) apart, the reel's tween gone.
             Assert.Equal(Enumerable.Repeat(reel.id < 3 ? "cherry" : "lemon", 3), Commands.ReelMarks(reel));
+            Assert.Equal(new[] { 170.0, 0.0, -170.0 }, reel.GetComponentsInChildren<UIBarabanSprite>().Select(c => Math.Round(c.transform.localPosition.y, 2))
+                .Where(y => Math.Abs(y) < reel.visible_size.y / 2f).OrderByDescending(y => y));
+            Assert.Null(reel.GetComponent<TweenValue>());
         }
         Assert.Contains("[audio] play cash", log.ToString());
     }
@@ -339,7 +314,7 @@ public class JobsTests
     public void Stop_ends_the_spin_early_once_the_uploads_succeed()
     {
         Slots();
-        Rig("plum", "lemon");
+        Fresh.Rig("plum", "lemon");
         Run("click spin", "wait 2");
         Assert.True(UISlotController.isPlaying);
         Run("wait 3");
@@ -357,7 +332,7 @@ public class JobsTests
     {
         Slots();
         float stake = P.get_last_bet() * P.get_last_bet_lines();
-        Rig("plum", "lemon");
+        Fresh.Rig("plum", "lemon");
         Run("press spin", "wait 1.2");
         Assert.True(UISpinButton.AutoMode);
         Assert.Contains("auto_label: \"AUTO\"", Commands.Show());
@@ -400,16 +375,16 @@ public class JobsTests
     {
         Slots();
         Run("click lines_max");
-        Rig("cherry", "cherry", "cherry", "lemon");
+        Fresh.Rig("cherry", "cherry", "cherry", "lemon");
         Run("click spin", "wait 5");
         Assert.Contains(UISlotController.instance.feedbackLabel.text, UISlotController.feedbackClipNames.Select(n => n.Replace('_', ' ').ToUpper()));
         Assert.Null(Window());
 
-        Rig("orange");
+        Fresh.Rig("orange");
         Run("click spin", "wait 5");
         Assert.Equal("wnd_big_win", Window());
         Run("click ok", "wait 1");
-        Rig("seven_blue");
+        Fresh.Rig("seven_blue");
         Run("click spin", "wait 5");
         Assert.Equal("wnd_mega_win", Window());
     }
@@ -420,7 +395,7 @@ public class JobsTests
         Slots();
         P.set_level(2);
         P.set_experience(GameData.experience_for_levelup(2) - 0.01f);
-        Rig("plum", "lemon");
+        Fresh.Rig("plum", "lemon");
         Run("click spin", "wait 5");
         Assert.Equal(3, P.get_level());
         Assert.Equal(GameData.max_bet(3), P.get_last_bet());
@@ -440,7 +415,7 @@ public class JobsTests
     public void Three_scatters_grant_free_spins_that_are_not_charged_and_lock_the_bet()
     {
         Slots();
-        Rig("scatter");
+        Fresh.Rig("scatter");
         Run("click spin", "wait 5");
         Assert.Equal("wnd_free_spin_animation", Window());
         Assert.Equal(GameData.free_spins_count.ToString(), Text("free_spins_won"));
@@ -448,7 +423,7 @@ public class JobsTests
         Assert.Equal(GameData.free_spins_count, P.get_free_spins_count());
         Assert.Equal(1.15f, Commands.Find("SoundManager").GetComponent<AudioSource>().pitch);
 
-        Rig("plum", "lemon");
+        Fresh.Rig("plum", "lemon");
         float coins = P.get_monets();
         Run("click spin", "wait 5");
         Assert.Equal(coins, P.get_monets());
@@ -459,15 +434,29 @@ public class JobsTests
     }
 
     [Fact]
-    public void Bonus_marks_spin_the_later_reels_longer_and_open_a_bonus_game_that_pays()
+    public void Bonus_marks_spin_the_later_reels_longer_and_open_the_card_game_that_pays_a_multiple_of_the_stake()
     {
         Slots();
-        Rig("plum", "bonus", "bonus", "plum");
+        float stake = P.get_last_bet() * P.get_last_bet_lines();
+        Fresh.Rig("plum", "bonus", "bonus", "plum");
+        // This seed draws the card game of the two.
+        UnityEngine.Random.InitState(0);
         Run("click spin", "wait 5");
         Assert.Contains("bonus_rotation", AudioSource.playedClips);
+        Assert.Equal("wnd_bonus_game", Window());
+
+        // The other cards are locked while the picked one reveals; the prize is paid after.
         float coins = P.get_monets();
-        PlayBonusGame();
-        Assert.True(P.get_monets() > coins);
+        Run("click card_2");
+        Assert.False(Get<Collider>("card_1").enabled);
+        Assert.Equal(coins, P.get_monets());
+        Run("wait 1");
+        float prize = P.get_monets() - coins;
+        Assert.Contains((int)Math.Round(prize / stake), new[] { 2, 5, 10 });
+        Assert.Equal(prize.ToString("0.##"), Text("card_2_prize"));
+        Assert.True(Get<Collider>("card_1").enabled);
+        Run("wait 2");
+        Assert.Null(Window());
     }
 
     [Fact]
@@ -479,6 +468,8 @@ public class JobsTests
         File.Delete(db);
         Directory.CreateDirectory(db);
         Run("click spin", "wait 1");
+        Assert.True(P.currentTasks.All(t => t.IsFaulted));
+        Assert.False(UISlotController.instance.isUploadSucceed);
         Assert.Equal("wnd_error", Window());
         Directory.Delete(db);
         File.WriteAllText(db, saved);
@@ -488,21 +479,6 @@ public class JobsTests
         Assert.False(Get<UIButton>("guest").isEnabled);
         Run("wait 12");
         Assert.Equal(EScreen.lobby, Screen());
-    }
-
-    [Fact]
-    public void Offline_while_spinning_shows_connection_lost_where_retry_resumes_and_leave_goes_to_login()
-    {
-        Slots();
-        Rig("plum", "lemon");
-        Run("offline", "click spin", "wait 0.5");
-        Assert.Equal("wnd_connection_lost", Window());
-        Run("online", "click retry", "wait 5");
-        Assert.False(UISlotController.isPlaying);
-        Assert.Null(Window());
-
-        Run("offline", "click spin", "wait 0.5", "click leave", "wait 0.5");
-        Assert.Equal(EScreen.login, Screen());
     }
 
     [Fact]
@@ -528,7 +504,7 @@ public class JobsTests
     public void An_interstitial_shows_every_spin_ad_spins_unless_ads_are_disabled()
     {
         Slots();
-        Rig("plum", "lemon");
+        Fresh.Rig("plum", "lemon");
         Func<int> ads = () => log.ToString().Split("[ads] static interstitial").Length;
         int shown = ads();
         for (int left = Counter("spinAmount") - Counter("spinNumber"); left > 0; left--)
@@ -559,10 +535,14 @@ public class JobsTests
         }
         Run("click qa_feedback", "wait 0.5");
         Assert.Equal("BRAVO", Text("feedback"));
+        // This seed draws the wheel, which pays straight to the player when no ready bonus opened it.
+        UnityEngine.Random.InitState(0);
         Run("click qa_bonus_game", "wait 1");
+        Assert.Equal("wnd_wheel_fortune", Window());
         float coins = P.get_monets();
-        PlayBonusGame();
-        Assert.True(P.get_monets() > coins);
+        Run("click wheel_spin", "wait 7");
+        Assert.Null(Window());
+        Assert.Contains(P.get_monets() - coins, new Window_Wheel_Fortune().prizes);
 
         Run("click qa_level_up", "wait 0.1");
         Assert.Equal(GameData.experience_for_levelup(1), P.get_experience());

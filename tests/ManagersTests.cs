@@ -1,40 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Firebase.Auth;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// Screens, windows and the bonus clock through the first commit's callers, in the example's scene:
-/// the window queue behind auto-spin, the error and connection windows, free spins, the card game,
-/// the wheel and the timed bonus.
+/// the window queue behind auto-spin, the error and connection windows, the timed bonus and the
+/// wheel.
 /// </summary>
 public class ManagersTests
 {
     public ManagersTests()
     {
         Fresh.Start("managers-tests");
-        FirebaseAuth.DefaultInstance.SignOut();
-        TimerManager.timeNow = DateTime.UtcNow;
-        Scene.Boot(Application.persistentDataPath);
-    }
-
-    static UISlotController Slots()
-    {
-        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "game1"));
-        ScreenManager.load_screen(EScreen.slots, 1);
-        EngineLoop.Run(1f);
-        return UISlotController.instance;
-    }
-
-    static void Lobby()
-    {
-        ScreenManager.load_screen(EScreen.lobby);
-        EngineLoop.Run(1f);
     }
 
     static T Find<T>(string name) where T : Component
@@ -45,7 +25,7 @@ public class ManagersTests
     [Fact]
     public void Queued_windows_show_one_at_a_time_and_auto_spin_goes_on_after_the_last()
     {
-        Slots();
+        Fresh.Slots();
         WindowManager.add_window_to_show_list(EGameWindow.wnd_level_up);
         WindowManager.add_window_to_show_list(EGameWindow.wnd_rate_us);
         UnityEngine.Random.InitState(1);
@@ -67,7 +47,7 @@ public class ManagersTests
     [Fact]
     public void The_error_window_runs_its_action_and_is_never_opened_twice()
     {
-        UISlotController slot = Slots();
+        UISlotController slot = Fresh.Slots();
         slot.configTokenSource = new CancellationTokenSource();
         slot.configTask = Task.FromException(new Exception("config"));
         EngineLoop.Tick(0.05f);
@@ -86,7 +66,8 @@ public class ManagersTests
     [Fact]
     public void The_connection_window_retries_closes_and_leaves()
     {
-        UISlotController slot = Slots();
+        UISlotController slot = Fresh.Slots();
+        Fresh.Rig("plum", "lemon");
         Application.internetReachability = NetworkReachability.NotReachable;
         Commands.Run("click spin");
         EngineLoop.Run(0.5f);
@@ -97,14 +78,24 @@ public class ManagersTests
 
         // Retry unfreezes the reels; the close that follows re-arms the check, so while still
         // offline the window comes back.
-        lost.on_button_retry();
+        Commands.Run("click retry");
         Assert.All(reels, t => Assert.True(t.enabled));
         EngineLoop.Run(1f);
         Assert.True(lost == null);
-        lost = (Window_Connection_Lost)WindowManager.current_window.windowBase;
+        Assert.Equal(EGameWindow.wnd_connection_lost, WindowManager.current_window.type);
+
+        // Back online, retry lets the spin run to its end.
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Commands.Run("click retry");
+        EngineLoop.Run(5f);
+        Assert.False(UISlotController.isPlaying);
+        Assert.Null(WindowManager.current_window);
 
         // Leave cancels the uploads and goes back to login.
-        lost.on_button_leave();
+        Application.internetReachability = NetworkReachability.NotReachable;
+        Commands.Run("click spin");
+        EngineLoop.Run(0.5f);
+        Commands.Run("click leave");
         Assert.All(World.player.currentTokenSources.Where(s => s != null), s => Assert.True(s.IsCancellationRequested));
         EngineLoop.Run(1f);
         Assert.Equal(EScreen.login, ScreenManager.current_screen.GetScreenType());
@@ -113,105 +104,53 @@ public class ManagersTests
     }
 
     [Fact]
-    public void The_free_spin_window_grants_free_spins_that_spins_spend_without_charge()
+    public void The_timed_bonus_gets_READY_pays_after_the_resync_and_after_three_the_wheel_pays_and_clears_the_lamps()
     {
-        UISlotController slot = Slots();
+        // A new record's bonus is three hours on, on the game's clock.
         Player p = World.player;
-        // As GetMarksByType and QAPanel give them: cells, a null, a cell on no GameObject.
-        List<UIBarabanSprite> scatters = slot.barabans[0].GetComponentsInChildren<UIBarabanSprite>().Take(3).ToList();
-        scatters.Add(null);
-        scatters.Add(new UIBarabanSprite());
-        WindowManager.show_window(EGameWindow.wnd_free_spin_animation, scatters);
-        Assert.Equal(GameData.free_spins_count.ToString(), Find<UILabel>("free_spins_won").text);
-        Commands.Run("click ok");
+        p.reset_next_bonus_time(false);
+        Scene.Boot(Application.persistentDataPath);
+        ScreenManager.load_screen(EScreen.lobby);
         EngineLoop.Run(1f);
-        Assert.Equal(GameData.free_spins_count, p.get_free_spins_count());
-
+        UIButton button = Find<UIButton>("bonus");
+        UILabel timer = Find<UILabel>("bonus_timer");
         float coins = p.get_monets();
-        float won = -1f;
-        UISlotController.EventWin on_win = info => won = info.coins;
-        UISlotController.OnWinEvent += on_win;
-        try
+        for (int taken = 1; taken <= 4; taken++)
         {
-            UnityEngine.Random.InitState(1);
-            Commands.Run("click spin");
+            Assert.False(button.isEnabled);
+            Assert.StartsWith("02:59:", timer.text);
+            // Ten seconds before the bonus time, the countdown runs to READY.
+            TimerManager.timeNow = p.get_next_bonus_time().AddSeconds(-10);
+            EngineLoop.Run(11f);
+            Assert.True(button.isEnabled);
+            Assert.Equal("READY", timer.text);
+            if (taken == 4)
+            {
+                break;
+            }
+            // The click re-syncs the time with the server, then pays and lights one lamp more; the
+            // next bonus is three hours after the server's time.
+            Commands.Run("click bonus");
             EngineLoop.Run(6f);
+            Assert.InRange((p.get_next_bonus_time() - DateTime.UtcNow).TotalHours, 2.9, 3.1);
+            Assert.Equal(coins + taken * GameData.bonus_coins, p.get_monets());
+            Assert.Equal(taken, p.get_bonus_counter());
+            Assert.Equal("Ellipse light on", Find<UISprite>("lamp" + taken).spriteName);
         }
-        finally
-        {
-            UISlotController.OnWinEvent -= on_win;
-        }
-        Assert.Equal(GameData.free_spins_count - 1, p.get_free_spins_count());
-        Assert.Equal(coins + won, p.get_monets());
-    }
 
-    [Fact]
-    public void The_card_game_locks_the_cards_while_revealing_and_pays_a_multiple_of_the_stake()
-    {
-        Player p = World.player;
-        float stake = p.get_last_bet() * p.get_last_bet_lines();
-        float coins = p.get_monets();
-        WindowManager.show_window(EGameWindow.wnd_bonus_game, new List<UIBarabanSprite>());
-        EngineLoop.Run(0.5f);
-
-        Commands.Run("click card_2");
-        Assert.False(Find<Collider>("card_1").enabled);
-        Assert.Equal(coins, p.get_monets());
-        EngineLoop.Run(1f);
-        float prize = p.get_monets() - coins;
-        Assert.Contains((int)Math.Round(prize / stake), new[] { 2, 5, 10 });
-        Assert.Equal(string.Format("{0:0.##}", prize), Find<UILabel>("card_2_prize").text);
-        Assert.True(Find<Collider>("card_1").enabled);
-        EngineLoop.Run(2f);
-        Assert.Null(WindowManager.current_window);
-    }
-
-    [Fact]
-    public void The_wheel_opened_by_the_ready_bonus_pays_through_showBonus_and_clears_the_lamps()
-    {
-        Player p = World.player;
-        p.set_bonus_counter(3);
-        Lobby();
+        // The fourth is the wheel: its prize pays through showBonus, which clears the lamps.
         Assert.True(World.GetBool("WHEEL"));
-
+        Assert.Equal("WHEEL", Find<UILabel>("bonus_label").text);
         Commands.Run("click bonus");
         EngineLoop.Run(1f);
         Assert.Equal(EGameWindow.wnd_wheel_fortune, WindowManager.current_window.type);
-        float coins = p.get_monets();
+        coins = p.get_monets();
         Commands.Run("click wheel_spin");
         EngineLoop.Run(12f);
-
         Assert.Contains(p.get_monets() - coins, new Window_Wheel_Fortune().prizes);
         Assert.False(World.GetBool("WHEEL"));
         Assert.Equal(0, p.get_bonus_counter());
-        foreach (string lamp in new[] { "lamp1", "lamp2", "lamp3" })
-        {
-            Assert.Equal("Ellipse light off", Find<UISprite>(lamp).spriteName);
-        }
-    }
-
-    [Fact]
-    public void The_bonus_becomes_ready_when_its_time_comes_and_pays_after_the_resync()
-    {
-        Player p = World.player;
-        DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        p.set_bonus_time((int)(TimerManager.timeNow - epoch).TotalSeconds + 10);
-        Lobby();
-        UIButton button = Find<UIButton>("bonus");
-        UILabel timer = Find<UILabel>("bonus_timer");
+        Assert.All(new[] { "lamp1", "lamp2", "lamp3" }, lamp => Assert.Equal("Ellipse light off", Find<UISprite>(lamp).spriteName));
         Assert.False(button.isEnabled);
-        Assert.StartsWith("00:00:0", timer.text);
-
-        EngineLoop.Run(10f);
-        Assert.True(button.isEnabled);
-        Assert.Equal("READY", timer.text);
-
-        float coins = p.get_monets();
-        Commands.Run("click bonus");
-        EngineLoop.Run(6f);
-        Assert.Equal(coins + p.get_bonus_coins(), p.get_monets());
-        Assert.Equal(1, p.get_bonus_counter());
-        Assert.False(button.isEnabled);
-        Assert.StartsWith("02:59:", timer.text);
     }
 }

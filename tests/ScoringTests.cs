@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -12,18 +9,10 @@ using Xunit;
 public class ScoringTests
 {
     [Fact]
-    public void Lines_pay_by_the_marks_the_wilds_and_the_any_bar_table()
+    public void Lines_pay_by_the_marks_the_wilds_and_the_any_bar_and_any_seven_tables()
     {
         Fresh.Start("scoring-tests");
-        GameObject go = new GameObject("reels");
-        go.SetActive(false);
-        go.AddComponent<UIPanel>().baseClipRegion = new Vector4(0, 0, 1024, 510);
-        UISlotController slot = go.AddComponent<UISlotController>();
-        slot.m_lines_manager = new GameObject("paylines").AddComponent<UILinesManager>();
-        slot.config = "1";
-        SlotConfig.OnSlotConfig += () => { };
-        go.SetActive(true);
-        EngineLoop.Tick(0.05f);
+        Fresh.Reels();
         SlotModel model = new SlotModel("1");
 
         // bet 2 on one line: cherry x3 pays 2 x ratio[2] (5).
@@ -32,6 +21,8 @@ public class ScoringTests
         Assert.Equal(40f, Score(model, "cherry", "wild", "cherry", "cherry", "lemon"));
         // Two kinds of bar on three reels pay from anybar[2] (5).
         Assert.Equal(10f, Score(model, "bar_single", "bar_double", "bar_single", "plum", "lemon"));
+        // Red, blue, red sevens pay from anyseven[2] (10), not the red seven's own 40 nor any-bar's 5.
+        Assert.Equal(20f, Score(model, "seven_red", "seven_blue", "seven_red", "plum", "cherry"));
         Assert.Equal(0f, Score(model, "cherry", "lemon", "cherry", "cherry", "cherry"));
     }
 

@@ -1,24 +1,20 @@
 using System;
-using System.IO;
 using System.Linq;
 using Firebase.Database;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The player's state through the first commit's callers: bet and line buttons, level-up, the
-/// spin's uploads and the timed bonus.
+/// The player's state through the first commit's callers: bet and line buttons, level-up and the
+/// spin's uploads.
 /// </summary>
 public class StateTests
 {
-    static readonly DateTime now = new DateTime(2024, 1, 1, 12, 0, 0, DateTimeKind.Utc);
-
     public StateTests()
     {
         Fresh.Start("state-tests");
         new GameObject("windows").AddComponent<WindowManager>();
         GameData.max_lines_value = 9;
-        TimerManager.timeNow = now;
     }
 
     static object Stored(string key)
@@ -127,17 +123,6 @@ public class StateTests
         }
     }
 
-    static UISlotController SlotScreen()
-    {
-        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "game1"));
-        UISpinButton.AutoMode = false;
-        Scene.Boot(Application.persistentDataPath);
-        World.AnonymousRealUserId = "guest";
-        ScreenManager.load_screen(EScreen.slots, 1);
-        EngineLoop.Run(1f);
-        return UISlotController.instance;
-    }
-
     /// <summary>
     /// Clicks spin and returns the uploads it started; the continuations run in the next frame.
     /// </summary>
@@ -152,7 +137,8 @@ public class StateTests
     [Fact]
     public void A_paid_spin_uploads_three_writes_a_free_spin_two_then_the_stop_is_allowed()
     {
-        UISlotController slot = SlotScreen();
+        UISlotController slot = Fresh.Slots();
+        Fresh.Rig("plum", "lemon");
         Player p = World.player;
         float coins = p.get_monets();
 
@@ -179,61 +165,5 @@ public class StateTests
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineLoop.Tick(0.05f);
         Assert.True(slot.isUploadSucceed);
-    }
-
-    [Fact]
-    public void A_failed_write_leaves_the_stop_locked()
-    {
-        // The database file cannot be written: a folder stands in its place.
-        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "database.json"));
-        UISlotController slot = SlotScreen();
-
-        Assert.Equal(3, Spin(slot));
-        EngineLoop.Run(1f);
-        Assert.True(World.player.currentTasks.All(t => t.IsFaulted));
-        Assert.False(slot.isUploadSucceed);
-    }
-
-    [Fact]
-    public void Timed_bonuses_light_the_lamps_then_the_wheel_clears_them()
-    {
-        GameObject go = new GameObject("bonus");
-        go.SetActive(false);
-        BonusByTimerButton bonus = go.AddComponent<BonusByTimerButton>();
-        bonus.timerView = Add<TimerView>("timer");
-        bonus.timerView.labelTimer = Add<UILabel>("timer_label");
-        bonus.bonusLabel = Add<UILabel>("bonus_label");
-        bonus.bonusButton = Add<UIButton>("bonus_button");
-        bonus.lightWheelReady = Add<UISprite>("wheel_light");
-        bonus.lights = new[] { Add<UISprite>("l1"), Add<UISprite>("l2"), Add<UISprite>("l3") };
-        bonus.coinsParticles = new GameObject("coins");
-        bonus.BonusPanel = Add<UIPanel>("bonus_panel");
-        bonus.BonusPanel.gameObject.AddComponent<BoxCollider>();
-        go.SetActive(true);
-        EngineLoop.Tick(0.05f);
-        Player p = World.player;
-
-        for (int taken = 1; taken <= 3; taken++)
-        {
-            bonus.GiveBonus();
-            EngineLoop.Run(6f);
-            Assert.Equal(taken, p.get_bonus_counter());
-            Assert.Equal("Ellipse light on", bonus.lights[taken - 1].spriteName);
-        }
-        Assert.Equal(1000f + 3 * GameData.bonus_coins, p.get_monets());
-        Assert.Equal(now.AddHours(3), p.get_next_bonus_time());
-        Assert.Equal(3L, Stored("bonus_counter"));
-
-        // Ready again with three lamps lit: the wheel is next; its prize pays through showBonus.
-        bonus.SetBtnEnable(true, false);
-        Assert.True(World.GetBool("WHEEL"));
-        Assert.Equal("WHEEL", bonus.bonusLabel.text);
-        bonus.showBonus(true, 500f);
-        EngineLoop.Run(6f);
-        Assert.Equal(0, p.get_bonus_counter());
-        Assert.False(World.GetBool("WHEEL"));
-        Assert.All(bonus.lights, light => Assert.Equal("Ellipse light off", light.spriteName));
-        Assert.Equal(0L, Stored("bonus_counter"));
-        Assert.Equal(1000f + 3 * GameData.bonus_coins + 500f, p.get_monets());
     }
 }

@@ -1,8 +1,5 @@
-// Stands in for the Android bridge AndroidConfig: the app's storage folder is Application.persistentDataPath;
-// the device facts come from the engine stand-in (a phone on this machine's network).
-using System;
-using System.Security.Cryptography;
-using System.Text;
+// Stands in for the Android bridge AndroidConfig: the app's storage folder is Application.persistentDataPath.
+// The device facts only have to exist (PromoCacher asks for them on Android alone, which this never is): plain answers.
 using UnityEngine;
 
 public class AndroidConfig
@@ -22,16 +19,13 @@ public class AndroidConfig
         return Application.internetReachability != NetworkReachability.NotReachable;
     }
 
-    /// <summary>Android's name of the active network type.</summary>
     public string getNetworkTypeName()
     {
-        return Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork ? "MOBILE" : "WIFI";
+        return "WIFI";
     }
 
-    /// <summary>The device id keyed with the given secret (hex HMAC-SHA256), so the server sees no raw id.</summary>
     public string getEncryptedUserId(string key)
     {
-        byte[] hash = HMACSHA256.HashData(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(SystemInfo.deviceUniqueIdentifier));
-        return Convert.ToHexString(hash).ToLowerInvariant();
+        return SystemInfo.deviceUniqueIdentifier;
     }
 }

@@ -2,7 +2,6 @@
 // ServerValue): a working replacement of the server, a JSON tree kept in <persistentDataPath>/database.json
 // (read on first use for each path, written on each set). Its tasks wait while offline (see Online).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -81,23 +80,13 @@ namespace Firebase.Database
             {
                 JsonObject parent = Tree();
                 string[] keys = Keys(path);
-                if (keys.Length == 0)
+                for (int i = 0; i < keys.Length - 1; i++)
                 {
-                    root = value as JsonObject ?? new JsonObject();
+                    if (!(parent[keys[i]] is JsonObject))
+                        parent[keys[i]] = new JsonObject();
+                    parent = (JsonObject)parent[keys[i]];
                 }
-                else
-                {
-                    for (int i = 0; i < keys.Length - 1; i++)
-                    {
-                        if (!(parent[keys[i]] is JsonObject))
-                            parent[keys[i]] = new JsonObject();
-                        parent = (JsonObject)parent[keys[i]];
-                    }
-                    if (value == null || (value is JsonObject o && o.Count == 0))
-                        parent.Remove(keys[keys.Length - 1]);
-                    else
-                        parent[keys[keys.Length - 1]] = value;
-                }
+                parent[keys[keys.Length - 1]] = value;
                 Directory.CreateDirectory(Path.GetDirectoryName(loadedFrom));
                 File.WriteAllText(loadedFrom, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
             }
@@ -148,65 +137,25 @@ namespace Firebase.Database
             return path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        /// <summary>A value as the server stores it: strings, bools, whole numbers as long, others as double, maps and lists.</summary>
+        /// <summary>A value as the server stores it: strings, whole numbers as long, others as double.</summary>
         internal static JsonNode ToNode(object value)
         {
-            if (value == null)
-                return null;
             if (value == ServerValue.Timestamp)
                 return JsonValue.Create(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             if (value is string s)
                 return JsonValue.Create(s);
-            if (value is bool b)
-                return JsonValue.Create(b);
-            if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long)
-                return JsonValue.Create(Convert.ToInt64(value));
-            if (value is float || value is double || value is decimal)
-            {
-                double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                return IsWhole(d) ? JsonValue.Create((long)d) : JsonValue.Create(d);
-            }
-            if (value is IDictionary map)
-            {
-                var o = new JsonObject();
-                foreach (DictionaryEntry e in map)
-                {
-                    JsonNode child = ToNode(e.Value);
-                    if (child != null)
-                        o[e.Key.ToString()] = child;
-                }
-                return o;
-            }
-            if (value is IEnumerable list)
-                return new JsonArray(list.Cast<object>().Select(ToNode).ToArray());
-            throw new ArgumentException("The database cannot store a " + value.GetType().Name);
+            double d = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            return IsWhole(d) ? JsonValue.Create((long)d) : JsonValue.Create(d);
         }
 
+        /// <summary>A stored leaf: a string, a whole number as long, another number as double.</summary>
         internal static object ToValue(JsonNode node)
         {
-            switch (node)
-            {
-                case null:
-                    return null;
-                case JsonObject o:
-                    return o.ToDictionary(p => p.Key, p => ToValue(p.Value));
-                case JsonArray a:
-                    return a.Select(ToValue).ToList();
-            }
-            switch (node.GetValueKind())
-            {
-                case JsonValueKind.String:
-                    return node.GetValue<string>();
-                case JsonValueKind.True:
-                    return true;
-                case JsonValueKind.False:
-                    return false;
-            }
-            string text = node.ToJsonString();
-            long whole;
-            if (long.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
-                return whole;
-            double d = double.Parse(text, CultureInfo.InvariantCulture);
+            if (node == null)
+                return null;
+            if (node.GetValueKind() == JsonValueKind.String)
+                return node.GetValue<string>();
+            double d = double.Parse(node.ToJsonString(), CultureInfo.InvariantCulture);
             return IsWhole(d) ? (object)(long)d : d;
         }
 

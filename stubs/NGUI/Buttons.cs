@@ -41,13 +41,8 @@ public class UIButtonColor : MonoBehaviour
 
     public Color disabledColor = Color.gray;
 
-    public State state { get; private set; }
-
-    /// <summary>Records the state; the colours are the callers' to set (nothing is drawn).</summary>
-    public void SetState(State value, bool instant)
-    {
-        state = value;
-    }
+    /// <summary>Nothing is drawn, so a state shows nowhere; the colours are the callers' to set.</summary>
+    public void SetState(State value, bool instant) { }
 }
 
 public class UIButton : UIButtonColor
@@ -71,7 +66,6 @@ public class UIButton : UIButtonColor
             isOn = value;
             Collider c = GetComponent<Collider>();
             if (c != null) c.enabled = value;
-            SetState(value ? State.Normal : State.Disabled, false);
         }
     }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 
 public class IgnoreTimeScale : MonoBehaviour
 {
-    /// <summary>This frame's delta, whatever Time.timeScale is.</summary>
+    /// <summary>This frame's real delta.</summary>
     protected float UpdateRealTimeDelta()
     {
         return Time.unscaledDeltaTime;
@@ -17,13 +17,13 @@ public class IgnoreTimeScale : MonoBehaviour
 /// Moves tweenFactor from 0 to 1 over `duration` seconds after `delay` (back to 0 after PlayReverse) and hands
 /// the eased factor to OnUpdate each frame. Style Once: at the end the tween disables itself, sends
 /// callWhenFinished to eventReceiver (with the tween as argument) and runs the SetOnFinished delegate.
-/// Loop restarts; PingPong goes back and forth forever.
+/// PingPong goes back and forth forever.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
     public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, PingPong }
 
     public Method method = Method.Linear;
     public Style style = Style.Once;
@@ -98,11 +98,7 @@ public abstract class UITweener : MonoBehaviour
         }
         tweenFactor += (duration > 0f ? dt / duration : 1f) * direction;
         bool finished = false;
-        if (style == Style.Loop)
-        {
-            if (tweenFactor > 1f || tweenFactor < 0f) tweenFactor -= MathF.Floor(tweenFactor);
-        }
-        else if (style == Style.PingPong)
+        if (style == Style.PingPong)
         {
             if (tweenFactor > 1f)
             {

@@ -6,14 +6,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public static class Resources
     {
@@ -34,8 +30,6 @@ namespace UnityEngine
         }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path, Type type)
         {
@@ -81,12 +75,8 @@ namespace UnityEngine
             return null;
         }
 
-        public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
-
-        public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-
         /// <summary>Every registered prefab and file under the folder (subfolders too) of that type.</summary>
-        public static Object[] LoadAll(string path, Type type)
+        public static T[] LoadAll<T>(string path) where T : Object
         {
             string prefix = path.TrimEnd('/') + "/";
             var names = new List<string>(builders.Keys.Where(k => k.StartsWith(prefix, StringComparison.Ordinal)).OrderBy(k => k, StringComparer.Ordinal));
@@ -99,15 +89,7 @@ namespace UnityEngine
                     names.Add(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length));
                 }
             }
-            var found = new List<Object>();
-            foreach (string n in names.Distinct())
-            {
-                Object o = Load(n, type);
-                if (o != null) found.Add(o);
-            }
-            Array arr = Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) arr.SetValue(found[i], i);
-            return (Object[])arr;
+            return names.Distinct().Select(n => Load(n, typeof(T)) as T).Where(o => o != null).ToArray();
         }
 
         public static void UnloadAsset(Object assetToUnload) { }
@@ -115,7 +97,7 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { ARGB32 = 5 }
 
     public class Texture : Object
     {
@@ -129,21 +111,15 @@ namespace UnityEngine
         int w, h;
         Color[] pixels;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             w = width;
             h = height;
-            format = textureFormat;
             pixels = new Color[w * h];
         }
 
-        public TextureFormat format { get; private set; }
         public override int width { get { return w; } }
         public override int height { get { return h; } }
-
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -171,7 +147,7 @@ namespace UnityEngine
                 throw new ArgumentException("Texture rectangle is out of bounds (" + x + " + " + bw + " > " + w + " or " + y + " + " + bh + " > " + h + ")");
         }
 
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+        public void Apply() { }
 
         /// <summary>Replaces size and pixels with the decoded image; false (texture unchanged) if it can't be read.</summary>
         public bool LoadImage(byte[] data)
@@ -195,7 +171,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            var t = new Texture2D(img.Width, img.Height, TextureFormat.RGBA32, false) { name = name ?? "" };
+            var t = new Texture2D(img.Width, img.Height, TextureFormat.ARGB32, false) { name = name ?? "" };
             for (int row = 0; row < img.Height; row++)
                 for (int x = 0; x < img.Width; x++)
                 {
@@ -225,14 +201,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { rect = rect }; }
     }
 
     public class Shader : Object
@@ -250,18 +221,15 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
 
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
-        public Shader shader { get; set; }
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
+            set { textures["_MainTex"] = value; }
         }
 
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
-
-        public void SetTexture(string name, Texture value) { textures[name] = value; }
     }
 
     public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
@@ -271,32 +239,19 @@ namespace UnityEngine
         internal AudioClip() { }
 
         public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-        public float length { get; private set; }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
     }
 
     public class TextAsset : Object
     {
         readonly byte[] data;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
 
-        public byte[] bytes { get { return data; } }
-
         public string text { get { return WWW.DecodeText(data); } }
-
-        public override string ToString() { return text; }
     }
 
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
     }
 
@@ -305,24 +260,21 @@ namespace UnityEngine
     {
         internal AssetBundle() { }
         public Object LoadAsset(string name, Type type) { return null; }
-        public T LoadAsset<T>(string name) where T : Object { return null; }
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public class Renderer : Component
     {
         Material m_material;
-        public bool enabled { get; set; } = true;
         public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Default"))); } set { m_material = value; } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
-    public enum ParticleSystemRenderMode { Billboard, Stretch, HorizontalBillboard, VerticalBillboard, Mesh, None }
+    public enum ParticleSystemRenderMode { Billboard, Mesh = 4 }
 
     public class ParticleSystemRenderer : Renderer
     {
@@ -335,10 +287,6 @@ namespace UnityEngine
     {
         public float emissionRate { get; set; } = 10f;
         public Color startColor { get; set; } = Color.white;
-        public bool isPlaying { get; private set; } = true;
-        public void Play(bool withChildren = true) { isPlaying = true; }
-        public void Stop(bool withChildren = true) { isPlaying = false; }
-        public void Clear(bool withChildren = true) { }
     }
 
     public class Light : Behaviour
@@ -348,11 +296,7 @@ namespace UnityEngine
 
     public class Collider : Behaviour { }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     /// <summary>No sound: Play and PlayOneShot log "[audio] play NAME" and add the name to playedClips.</summary>
     public class AudioSource : Behaviour
@@ -374,7 +318,7 @@ namespace UnityEngine
 
         public void Stop() { isPlaying = false; }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
+        public void PlayOneShot(AudioClip clip)
         {
             if (clip != null) Record(clip);
         }

@@ -15,10 +15,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get { return (float)EngineLoop.time; } }
-        public static float deltaTime { get { return EngineLoop.deltaTime * timeScale; } }
+        public static float deltaTime { get { return EngineLoop.deltaTime; } }
         public static float unscaledDeltaTime { get { return EngineLoop.deltaTime; } }
-        public static int frameCount { get { return EngineLoop.frameCount; } }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class EngineLoop
@@ -95,7 +93,7 @@ namespace UnityEngine
                 {
                     b.started = true;
                     object r = MonoBehaviour.CallMessage(b, "Start", null, false);
-                    if (r is IEnumerator e) StartCoroutine(b, e, null);
+                    if (r is IEnumerator e) StartCoroutine(b, e);
                 }
             }
             CallAll("Update");
@@ -141,20 +139,7 @@ namespace UnityEngine
             {
                 mb.awoken = true;
                 MonoBehaviour.CallMessage(mb, "Awake", null, false);
-                if (mb.enabled && mb.gameObject.activeInHierarchy && !mb.destroyed) CallEnable(mb);
             }
-        }
-
-        internal static void CallEnable(MonoBehaviour mb)
-        {
-            mb.onEnableCalled = true;
-            MonoBehaviour.CallMessage(mb, "OnEnable", null, false);
-        }
-
-        internal static void CallDisable(MonoBehaviour mb)
-        {
-            mb.onEnableCalled = false;
-            MonoBehaviour.CallMessage(mb, "OnDisable", null, false);
         }
 
         /// <summary>go (and its children that are active themselves) became active or inactive in the hierarchy.</summary>
@@ -164,29 +149,21 @@ namespace UnityEngine
             {
                 if (go.activeInHierarchy != active || go.destroyed) return;
                 if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
-                if (active)
+                if (!active) mb.StopAllCoroutines();
+                else if (!mb.awoken)
                 {
-                    if (!mb.awoken)
-                    {
-                        mb.awoken = true;
-                        MonoBehaviour.CallMessage(mb, "Awake", null, false);
-                    }
-                    if (mb.enabled && !mb.onEnableCalled && go.activeInHierarchy && !mb.destroyed) CallEnable(mb);
-                }
-                else
-                {
-                    if (mb.onEnableCalled) CallDisable(mb);
-                    mb.StopAllCoroutines();
+                    mb.awoken = true;
+                    MonoBehaviour.CallMessage(mb, "Awake", null, false);
                 }
             }
             foreach (Transform t in go.transform.children.ToArray())
                 if (t.gameObject.activeInHierarchy == active && t.gameObject.activeSelf) ActiveChanged(t.gameObject, active);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
-            var co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             if (owner.gameObject == null || !owner.gameObject.activeInHierarchy || owner.destroyed)
             {
@@ -270,7 +247,6 @@ namespace UnityEngine
         {
             if (!(c is MonoBehaviour mb)) return;
             mb.StopAllCoroutines();
-            if (mb.onEnableCalled) CallDisable(mb);
             if (mb.awoken) MonoBehaviour.CallMessage(mb, "OnDestroy", null, false);
             behaviours.Remove(mb);
         }

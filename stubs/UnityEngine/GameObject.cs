@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's GameObject, Component, Behaviour and Transform: the scene hierarchy,
-// active state (Awake/OnEnable/OnDisable as objects become active or inactive), component lookup and
-// SendMessage. Positions are plain numbers: nothing is drawn.
+// active state (Awake when an object is first active, coroutines stop when it goes inactive), component
+// lookup and SendMessage. Positions are plain numbers: nothing is drawn.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Component : Object
     {
         internal GameObject m_gameObject;
@@ -18,37 +16,18 @@ namespace UnityEngine
 
         public Transform transform { get { return m_gameObject?.transform; } }
 
-        internal virtual void ResetForClone() { destroyed = false; m_gameObject = null; }
-
-        public Component GetComponent(Type type) { return m_gameObject?.GetComponent(type); }
         public T GetComponent<T>() { return m_gameObject == null ? default(T) : m_gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return m_gameObject == null ? new T[0] : m_gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject == null ? default(T) : m_gameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject == null ? new T[0] : m_gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInChildren<T>() { return m_gameObject == null ? default(T) : m_gameObject.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return m_gameObject == null ? new T[0] : m_gameObject.GetComponentsInChildren<T>(); }
 
         public void SendMessage(string methodName) { m_gameObject?.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { m_gameObject?.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject?.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
     {
-        private bool m_enabled = true;
+        public bool enabled { get; set; } = true;
 
-        public bool enabled
-        {
-            get { return m_enabled; }
-            set
-            {
-                if (m_enabled == value) return;
-                m_enabled = value;
-                OnEnabledChanged();
-            }
-        }
-
-        public bool isActiveAndEnabled { get { return m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
-
-        internal virtual void OnEnabledChanged() { }
+        public bool isActiveAndEnabled { get { return enabled && m_gameObject != null && m_gameObject.activeInHierarchy; } }
     }
 
     public class GameObject : Object
@@ -62,16 +41,14 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             transform = new Transform();
             Attach(transform);
             EngineLoop.Register(this);
-            foreach (Type t in components) AddComponent(t);
         }
 
-        public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return activeSelfField; } }
 
@@ -101,7 +78,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(Transform)) return transform;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
@@ -124,29 +100,26 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        /// <summary>The components of active objects, this one and those below it.</summary>
+        public T[] GetComponentsInChildren<T>()
         {
             var found = new List<T>();
-            Collect(this, found, includeInactive);
+            Collect(this, found);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
+        static void Collect<T>(GameObject go, List<T> found)
         {
-            if (!includeInactive && !go.activeInHierarchy) return;
+            if (!go.activeInHierarchy) return;
             found.AddRange(go.components.OfType<T>());
-            foreach (Transform child in go.transform.children.ToList()) Collect(child.gameObject, found, includeInactive);
+            foreach (Transform child in go.transform.children.ToList()) Collect(child.gameObject, found);
         }
 
         public void SendMessage(string methodName) { Send(methodName, null, false); }
 
         public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { Send(methodName, value, true); }
 
         /// <summary>Calls methodName (with no parameter, or with value) on every MonoBehaviour of this object;
         /// a missing receiver is not an error.</summary>
@@ -168,29 +141,21 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        /// <summary>Setting the parent keeps the local position, rotation and scale (SetParent(p, false)).</summary>
+        /// <summary>Setting the parent keeps the local position, rotation and scale.</summary>
         public Transform parent
         {
             get { return m_parent; }
-            set { SetParent(value, false); }
-        }
-
-        public void SetParent(Transform value) { SetParent(value, true); }
-
-        /// <summary>With worldPositionStays the world position and rotation are kept (not the scale).</summary>
-        public void SetParent(Transform value, bool worldPositionStays)
-        {
-            if (ReferenceEquals(value, m_parent)) return;
-            Vector3 pos = position;
-            Quaternion rot = rotation;
-            GameObject go = gameObject;
-            bool was = go.activeInHierarchy;
-            m_parent?.children.Remove(this);
-            m_parent = value;
-            value?.children.Add(this);
-            if (worldPositionStays) { position = pos; rotation = rot; }
-            if (value != null && value.gameObject.inScene != go.inScene) EngineLoop.SetInScene(go, value.gameObject.inScene);
-            if (was != go.activeInHierarchy) EngineLoop.ActiveChanged(go, !was);
+            set
+            {
+                if (ReferenceEquals(value, m_parent)) return;
+                GameObject go = gameObject;
+                bool was = go.activeInHierarchy;
+                m_parent?.children.Remove(this);
+                m_parent = value;
+                value?.children.Add(this);
+                if (value != null && value.gameObject.inScene != go.inScene) EngineLoop.SetInScene(go, value.gameObject.inScene);
+                if (was != go.activeInHierarchy) EngineLoop.ActiveChanged(go, !was);
+            }
         }
 
         public int childCount { get { return children.Count; } }
@@ -213,18 +178,6 @@ namespace UnityEngine
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-        public Vector3 position
-        {
-            get { return m_parent == null ? localPosition : m_parent.TransformPoint(localPosition); }
-            set { localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
-        }
-
-        public Quaternion rotation
-        {
-            get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
-            set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-        }
 
         public Matrix4x4 localToWorldMatrix
         {

@@ -12,23 +12,10 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started, onEnableCalled;
-        internal List<Coroutine> routines = new List<Coroutine>();
+        internal bool awoken, started;
+        internal readonly List<Coroutine> routines = new List<Coroutine>();
 
-        internal override void ResetForClone()
-        {
-            base.ResetForClone();
-            awoken = started = onEnableCalled = false;
-            routines = new List<Coroutine>();
-        }
-
-        internal override void OnEnabledChanged()
-        {
-            if (enabled && awoken && !onEnableCalled && isActiveAndEnabled) EngineLoop.CallEnable(this);
-            else if (!enabled && onEnableCalled) EngineLoop.CallDisable(this);
-        }
-
-        public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine); }
 
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 
@@ -42,16 +29,10 @@ namespace UnityEngine
                 return null;
             }
             var routine = (IEnumerator)m.Invoke(this, Args(m, value));
-            return EngineLoop.StartCoroutine(this, routine, methodName);
+            return EngineLoop.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in routines.ToList()) if (c.root == routine) c.Stop(); }
-
-        public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-
-        public void StopCoroutine(string methodName) { foreach (Coroutine c in routines.ToList()) if (c.methodName == methodName) c.Stop(); }
-
-        public void StopAllCoroutines() { foreach (Coroutine c in routines.ToList()) c.Stop(); }
+        internal void StopAllCoroutines() { foreach (Coroutine c in routines.ToList()) c.Stop(); }
 
         static readonly ConcurrentDictionary<(Type, string), MethodInfo[]> declared = new ConcurrentDictionary<(Type, string), MethodInfo[]>();
 
@@ -132,8 +113,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal double resumeAt;
@@ -199,7 +178,5 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public readonly Type m_Type0; public RequireComponent(Type type) { m_Type0 = type; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 }

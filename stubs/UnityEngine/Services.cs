@@ -2,18 +2,16 @@
 // host sets), PlayerPrefs (a JSON file in persistentDataPath), SystemInfo, Debug (lines on Console.Out),
 // Input (keys the host presses), JsonUtility.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -131,16 +129,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Out.WriteLine(Text(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("[warning] " + Text(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Out.WriteLine("[error] " + Text(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Out.WriteLine("[exception] " + exception); }
         static string Text(object message) { return message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture); }
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
@@ -163,78 +158,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>ToJson writes the public (and [SerializeField]) fields, as Unity does; ints stay ints.</summary>
+    /// <summary>ToJson writes the public fields (numbers, bools, strings), as Unity does; ints stay ints.</summary>
     public static class JsonUtility
     {
         public static string ToJson(object obj)
         {
-            if (obj == null) return "";
-            var sb = new StringBuilder();
-            Write(sb, obj, obj.GetType());
-            return sb.ToString();
-        }
-
-        static void Write(StringBuilder sb, object v, Type t)
-        {
-            if (t == typeof(string)) { Quote(sb, (string)v ?? ""); return; }
-            if (t == typeof(bool)) { sb.Append((bool)v ? "true" : "false"); return; }
-            if (t.IsEnum) { sb.Append(Convert.ToInt64(v, CultureInfo.InvariantCulture)); return; }
-            if (t == typeof(float)) { sb.Append(((float)v).ToString("R", CultureInfo.InvariantCulture)); return; }
-            if (t == typeof(double)) { sb.Append(((double)v).ToString("R", CultureInfo.InvariantCulture)); return; }
-            if (t.IsPrimitive || t == typeof(decimal)) { sb.Append(Convert.ToString(v, CultureInfo.InvariantCulture)); return; }
-            if (v is IList list)
-            {
-                Type et = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : typeof(object);
-                sb.Append('[');
-                for (int i = 0; i < list.Count; i++)
-                {
-                    if (i > 0) sb.Append(',');
-                    Write(sb, list[i], list[i]?.GetType() ?? et);
-                }
-                sb.Append(']');
-                return;
-            }
-            if (v == null && t.IsClass && t.GetConstructor(Type.EmptyTypes) == null) { sb.Append("{}"); return; }
-            if (v == null) v = Activator.CreateInstance(t);
-            sb.Append('{');
-            bool first = true;
-            var chain = new List<Type>();
-            for (Type c = t; c != null && c != typeof(object); c = c.BaseType) chain.Insert(0, c);
-            foreach (Type c in chain)
-            {
-                foreach (FieldInfo f in c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))) continue;
-                    if (typeof(IDictionary).IsAssignableFrom(f.FieldType) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!first) sb.Append(',');
-                    first = false;
-                    Quote(sb, f.Name);
-                    sb.Append(':');
-                    Write(sb, f.GetValue(v), f.FieldType);
-                }
-            }
-            sb.Append('}');
-        }
-
-        static void Quote(StringBuilder sb, string s)
-        {
-            sb.Append('"');
-            foreach (char ch in s)
-            {
-                switch (ch)
-                {
-                    case '"': sb.Append("\\\""); break;
-                    case '\\': sb.Append("\\\\"); break;
-                    case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
-                    case '\t': sb.Append("\\t"); break;
-                    default:
-                        if (ch < ' ') sb.Append("\\u").Append(((int)ch).ToString("x4"));
-                        else sb.Append(ch);
-                        break;
-                }
-            }
-            sb.Append('"');
+            return "{" + string.Join(",", obj.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public)
+                .Select(f => JsonSerializer.Serialize(f.Name) + ":" + JsonSerializer.Serialize(f.GetValue(obj)))) + "}";
         }
     }
 }

@@ -54,9 +54,7 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return EngineLoop.frameCount > madeInFrame; } }
-        public override bool keepWaiting { get { return !isDone; } }
-        public float progress { get { return isDone ? 1f : 0f; } }
+        public override bool keepWaiting { get { return EngineLoop.frameCount <= madeInFrame; } }
         public string error { get { return err; } }
         public byte[] bytes { get { return data ?? new byte[0]; } }
         public int bytesDownloaded { get { return bytes.Length; } }
@@ -66,10 +64,6 @@ namespace UnityEngine
         public Texture2D texture { get { return data == null ? null : Texture2D.Decode(data, ""); } }
 
         public AssetBundle assetBundle { get { return null; } }
-
-        public AudioClip GetAudioClip() { return GetAudioClip(true, false); }
-
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
 
         public AudioClip GetAudioClip(bool threeD, bool stream)
         {
