@@ -65,10 +65,10 @@ public static class Commands
                 Send(name, go => go.SendMessage("OnClick"), true);
                 break;
             case "press":
-                Send(name, go => go.SendMessage("OnPress", true), false);
+                Send(name, go => go.SendMessage("OnPress", true), true);
                 break;
             case "release":
-                Send(name, go => go.SendMessage("OnPress", false), false);
+                Send(name, go => go.SendMessage("OnPress", false), true);
                 break;
             case "drag":
                 float dx = w.Length > 2 ? float.Parse(w[2], CultureInfo.InvariantCulture) : 0f;
@@ -104,7 +104,7 @@ public static class Commands
         return EngineLoop.SceneObjects.LastOrDefault(go => go.name == name && go.activeInHierarchy);
     }
 
-    static void Send(string name, Action<GameObject> message, bool click)
+    static void Send(string name, Action<GameObject> message, bool button)
     {
         GameObject go = Find(name);
         if (go == null)
@@ -112,13 +112,56 @@ public static class Commands
             Console.WriteLine("no active object " + name);
             return;
         }
-        if (click && !Enabled(go))
+        // What the touch reaches is decided in the frame that delivers it.
+        Pointer.pending = () =>
         {
-            Console.WriteLine(name + " is disabled");
-            return;
-        }
-        Pointer.pending = () => message(go);
+            string cover = CoveredBy(go);
+            if (cover != null)
+            {
+                Console.WriteLine(name + " is covered by " + cover);
+            }
+            else if (button && !Enabled(go))
+            {
+                Console.WriteLine(name + " is disabled");
+            }
+            else
+            {
+                message(go);
+            }
+        };
         EngineLoop.Tick(Frame);
+    }
+
+    /// <summary>
+    /// What catches the touch before the object, as NGUI's colliders do: the top open window's
+    /// shadow covers all outside it, and the lobby's bonus_panel, while its collider is on, covers
+    /// the lobby. Null when the object is reachable.
+    /// </summary>
+    static string CoveredBy(GameObject go)
+    {
+        WindowData top = WindowManager.current_window;
+        if (top != null)
+        {
+            return Inside(go, top.windowBase.gameObject) ? null : top.type.ToString();
+        }
+        GameObject panel = Find("bonus_panel");
+        if (panel != null && panel.GetComponent<Collider>().enabled && go != panel && Inside(go, panel.transform.parent.gameObject))
+        {
+            return "bonus_panel";
+        }
+        return null;
+    }
+
+    static bool Inside(GameObject go, GameObject root)
+    {
+        for (Transform t = go.transform; t != null; t = t.parent)
+        {
+            if (t.gameObject == root)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     static bool Enabled(GameObject go)

@@ -19,6 +19,9 @@ static class Windows
                 Window_Big_Win win = type == EGameWindow.wnd_big_win ? root.AddComponent<Window_Big_Win>() : root.AddComponent<Window_Mega_Win>();
                 Label(frame, "message", type == EGameWindow.wnd_big_win ? "BIG WIN" : "MEGA WIN");
                 win.winImage = Child(frame, "win_image", false).AddComponent<SpriteRenderer>();
+                // The downloaded win clip, as ScreenSlots names it.
+                win.custom_sound_open = true;
+                win.sound_name_open = type == EGameWindow.wnd_big_win ? "Big_Win" : "Mega_Win";
                 w = win;
                 break;
             case EGameWindow.wnd_bonus:

@@ -186,8 +186,8 @@ public class AssetsDownloader : MonoBehaviour
                         // break.
                         foreach (var keyForRemove in removeKeys)
                             urls.Remove(keyForRemove);
-                        // Undoes this file's increment, since it was not saved.
-                        count--;
+                        // The retry runs over the remaining URLs only, so the count starts again.
+                        count = 0;
                         WindowManager.show_window(EGameWindow.wnd_connection_lost, new object[] { null,
                             (UnityAction) delegate {
                                 OnCancel();

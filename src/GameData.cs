@@ -93,10 +93,10 @@ public static class GameData
     }
 
     /// <summary>
-    /// The coins given on reaching a level: 100 × the level.
+    /// The coins given on reaching a level: a tenth of the experience that the level took.
     /// </summary>
     public static float levelup_coins(int level)
     {
-        return 100f * level;
+        return experience_for_levelup(level - 1) / 10f;
     }
 }

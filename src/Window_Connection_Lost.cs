@@ -5,8 +5,8 @@ using UnityEngine.Events;
 /// <summary>
 /// wnd_connection_lost, wnd_no_internet and wnd_notification. Init takes
 /// object[]{tokens, leave, close, retry, freeze}; any entry may be null and is then skipped.
-/// Leave cancels the tokens and runs leave; retry runs retry and closes; every close that is not a
-/// leave runs close. freeze runs when the window opens.
+/// Leave cancels the tokens and runs leave; every close that is not a leave runs close, and after
+/// it, on a retry, retry. freeze runs when the window opens.
 /// </summary>
 public class Window_Connection_Lost : WindowBase
 {
@@ -15,6 +15,7 @@ public class Window_Connection_Lost : WindowBase
     UnityAction close;
     UnityAction retry;
     bool left = false;
+    bool retried = false;
 
     public override void Init(object init_params)
     {
@@ -52,10 +53,7 @@ public class Window_Connection_Lost : WindowBase
 
     public void on_button_retry()
     {
-        if (retry != null)
-        {
-            retry();
-        }
+        retried = true;
         hide();
     }
 
@@ -70,6 +68,11 @@ public class Window_Connection_Lost : WindowBase
         if (!left && close != null)
         {
             close();
+        }
+        // Retry runs after the close action, so what retry sets stands.
+        if (retried && retry != null)
+        {
+            retry();
         }
     }
 }

@@ -238,7 +238,16 @@ public class JobsTests
         Assert.Empty(AssetsDownloader.DownloadTasks);
         Assert.Null(Commands.Find("progress2"));
 
-        Run("click game2", "wait 10");
+        // The connection lost in the middle: retry resumes at the failed file.
+        Run("click game2");
+        while (Get<UISlider>("progress2").value == 0)
+        {
+            Run("wait 0.05");
+        }
+        Run("offline", "wait 1");
+        Assert.Equal("wnd_connection_lost", Window());
+        Run("online", "click retry", "wait 10");
+        Assert.Equal(16, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "game2")).Length);
         Assert.True(World.GetBool("finish_download_2"));
         Assert.Null(Commands.Find("download2"));
         Run("click game2", "wait 1");
@@ -340,6 +349,11 @@ public class JobsTests
         Run("release spin", "wait 10");
         Assert.True(P.get_experience() >= 3 * stake - 0.001f);
 
+        // A press reaches the button only while it takes one.
+        while (!Get<UIButton>("spin").isEnabled)
+        {
+            Run("wait 0.05");
+        }
         Run("press spin", "release spin", "wait 5");
         Assert.False(UISpinButton.AutoMode);
         float spun = P.get_experience();
@@ -383,10 +397,12 @@ public class JobsTests
         Fresh.Rig("orange");
         Run("click spin", "wait 5");
         Assert.Equal("wnd_big_win", Window());
+        Assert.Contains("Big_Win", AudioSource.playedClips);
         Run("click ok", "wait 1");
         Fresh.Rig("seven_blue");
         Run("click spin", "wait 5");
         Assert.Equal("wnd_mega_win", Window());
+        Assert.Contains("Mega_Win", AudioSource.playedClips);
     }
 
     [Fact]
@@ -546,7 +562,7 @@ public class JobsTests
 
         Run("click qa_level_up", "wait 0.1");
         Assert.Equal(GameData.experience_for_levelup(1), P.get_experience());
-        Run("click qa_all_boosters", "click qa_special_bonus", "wait 6");
+        Run("click qa_all_boosters", "click qa_special_bonus", "wait 7");
         Assert.Equal(EScreen.lobby, Screen());
         Assert.Contains("sfx_alchemy_game_over", AudioSource.playedClips);
         Run("click qa_wheel", "wait 1");

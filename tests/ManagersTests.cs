@@ -76,17 +76,19 @@ public class ManagersTests
         TweenValue[] reels = slot.barabans.Select(b => b.GetComponent<TweenValue>()).ToArray();
         Assert.All(reels, t => Assert.False(t.enabled));
 
-        // Retry unfreezes the reels; the close that follows re-arms the check, so while still
-        // offline the window comes back.
+        // Retry closes the window, whose close re-arms the check, then unfreezes the reels; so
+        // while still offline the window comes back.
         Commands.Run("click retry");
-        Assert.All(reels, t => Assert.True(t.enabled));
         EngineLoop.Run(1f);
         Assert.True(lost == null);
         Assert.Equal(EGameWindow.wnd_connection_lost, WindowManager.current_window.type);
 
-        // Back online, retry lets the spin run to its end.
+        // Back online, retry lets the spin run to its end, the reels' timeout moving on with them.
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Commands.Run("click retry");
+        EngineLoop.Run(0.5f);
+        Assert.All(reels, t => Assert.True(t.enabled));
+        Assert.True(UIBaraban.isAddDistance);
         EngineLoop.Run(5f);
         Assert.False(UISlotController.isPlaying);
         Assert.Null(WindowManager.current_window);
@@ -129,7 +131,10 @@ public class ManagersTests
                 break;
             }
             // The click re-syncs the time with the server, then pays and lights one lamp more; the
-            // next bonus is three hours after the server's time.
+            // next bonus is three hours after the server's time. While it pays, the bonus panel
+            // covers the lobby, so more clicks reach nothing.
+            Commands.Run("click bonus");
+            Commands.Run("click bonus");
             Commands.Run("click bonus");
             EngineLoop.Run(6f);
             Assert.InRange((p.get_next_bonus_time() - DateTime.UtcNow).TotalHours, 2.9, 3.1);

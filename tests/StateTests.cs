@@ -108,14 +108,15 @@ public class StateTests
             Assert.Equal(new[] { 0, 0, 1, 2, 1, 2, 2 }, queued);
             Assert.Equal(0f, p.get_experience());
             Assert.Equal(GameData.min_bet(6), p.get_last_bet());
-            Assert.Equal(1000f + 100f * (2 + 3 + 4 + 5 + 6), p.get_monets());
+            // A level pays a tenth of the experience it took: 5, 10, ... 25 coins.
+            Assert.Equal(1000f + 5f * (1 + 2 + 3 + 4 + 5), p.get_monets());
             Assert.Equal(6L, Stored("level"));
 
             // The QA boosters: the triple level bonus triples the level-up coins.
             Add<QAPanel>("qa").all_boosters();
             p.update_experience(GameData.experience_for_levelup(6));
             slot.CheckExperience();
-            Assert.Equal(3000f + 3 * 700f, p.get_monets());
+            Assert.Equal(1075f + 3 * 30f, p.get_monets());
         }
         finally
         {

@@ -232,7 +232,7 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
     }
 
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioDataLoadState { Loaded }
 
     public class AudioClip : Object
     {
@@ -274,7 +274,7 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
     }
 
-    public enum ParticleSystemRenderMode { Billboard, Mesh = 4 }
+    public enum ParticleSystemRenderMode { Mesh = 4 }
 
     public class ParticleSystemRenderer : Renderer
     {

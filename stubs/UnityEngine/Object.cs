@@ -21,13 +21,11 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (IsNull(this) && other is Object o && IsNull(o)); }
 
-        public override int GetHashCode() { return GetInstanceID(); }
+        public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
         static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
 
