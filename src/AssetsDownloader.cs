@@ -17,8 +17,8 @@ public class AssetsDownloader : MonoBehaviour
     private static readonly string baseMetadataUrl = "https://firebasestorage.googleapis.com/v0/b/example-slots.appspot.com/o/{0}_{1}";
     private static AssetsDownloader instance;
     /// <summary>
-    /// Files fetched for every game, in this order. The count field indexes into this array while
-    /// the metadata requests run.
+    /// Files fetched for every game, in this order. While the metadata requests run, count +
+    /// countContinue indexes into this array.
     /// </summary>
     private static readonly string[] names = {
         "AnimBonusAtlas.png", "AnimScatterAtlas.png", "AnimWildAtlas.png",
@@ -75,6 +75,7 @@ public class AssetsDownloader : MonoBehaviour
                 progressBar.gameObject.SetActive(false);
             }
             DownloadTasks.Remove(num);
+            Destroy(this);
         }
 
         public void StartDownload()
@@ -90,7 +91,7 @@ public class AssetsDownloader : MonoBehaviour
         /// </summary>
         public IEnumerator GetMetadata(string metadataUrl)
         {
-            while (File.Exists(FullPath + names[count]))
+            while (File.Exists(FullPath + names[count + countContinue].Replace(".png", ".webp")))
             {
                 countContinue++;
                 // countContinue counts files already found on disk. When it reaches names.Length,
@@ -111,6 +112,7 @@ public class AssetsDownloader : MonoBehaviour
                     yield break;
                 }
             }
+            metadataUrl = string.Format(baseMetadataUrl, num, names[count + countContinue]);
 
             WWW www = new WWW(metadataUrl);
             yield return www;
@@ -152,7 +154,7 @@ public class AssetsDownloader : MonoBehaviour
                 yield break;
             }
             count++;
-            metadataUrl = string.Format(baseMetadataUrl, num, names[count]);
+            metadataUrl = string.Format(baseMetadataUrl, num, names[count + countContinue]);
             StartCoroutine(GetMetadata(metadataUrl));
         }
 
@@ -162,6 +164,8 @@ public class AssetsDownloader : MonoBehaviour
         /// </summary>
         public IEnumerator downloadAssets()
         {
+            // The requests below need the main thread.
+            yield return Ninja.JumpToUnity;
             foreach (var url in urls)
             {
                 // Counts files handled, including the current one. It is compared with urls.Count
@@ -310,6 +314,8 @@ public class AssetsDownloader : MonoBehaviour
         {
             www = new WWW(url);
             yield return www;
+            if (www.error != null)
+                yield break;
             var bytes = www.bytes;
             var fileSize = bytes.Length;
             yield return Ninja.JumpBack;
@@ -321,7 +327,9 @@ public class AssetsDownloader : MonoBehaviour
         yield return www;
         AudioClip myAudioClip = www.GetAudioClip(false, true);
         // The clip is named and registered only once it reports Loaded.
-        yield return new WaitUntil(() => myAudioClip.loadState == AudioDataLoadState.Loaded);
+        yield return new WaitUntil(() => myAudioClip.loadState == AudioDataLoadState.Loaded || myAudioClip.loadState == AudioDataLoadState.Failed);
+        if (myAudioClip.loadState == AudioDataLoadState.Failed)
+            yield break;
         myAudioClip.name = soundName;
         ResourcesManager.instance.sounds.Add(myAudioClip);
         LobbySounds.Add(soundName);

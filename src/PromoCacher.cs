@@ -134,7 +134,9 @@ public class PromoCacher : MonoBehaviour
     {
         if (!www.url.StartsWith("http"))
         {
-            www = new WWW("http:" + www.url);
+            WWW relative = www;
+            www = new WWW("http:" + relative.url);
+            relative.Dispose();
         }
 
         imgName = imgName.Replace(':', '-').Replace('/', '-').Replace('\\', '-');
@@ -149,15 +151,16 @@ public class PromoCacher : MonoBehaviour
             if (!Directory.Exists(PromoController.FullPath))
                 Directory.CreateDirectory(PromoController.FullPath);
             File.WriteAllBytes(PromoController.FullPath + imgName, texture.EncodeToPNG());
-            www.Dispose();
-            downloadQueue--;
+            Destroy(texture);
+        }
+        www.Dispose();
+        downloadQueue--;
 
-            if (downloadQueue <= 0)
-            {
-                if (OnPromoReady != null)
-                    OnPromoReady();
-                Destroy(gameObject);
-            }
+        if (downloadQueue <= 0)
+        {
+            if (OnPromoReady != null)
+                OnPromoReady();
+            Destroy(gameObject);
         }
     }
 

@@ -22,7 +22,8 @@ public class ResourceInfo
         {
             case EResourceType.atlas:
 			    var atlas = (UIAtlas)recource;
-				Resources.UnloadAsset(atlas.spriteMaterial.mainTexture);
+				if (atlas != null)
+					Resources.UnloadAsset(atlas.spriteMaterial.mainTexture);
                 recource = null;
                 break;
 			case EResourceType.texture:

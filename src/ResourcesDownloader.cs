@@ -63,7 +63,8 @@ public class ResourcesDownloader : MonoBehaviour
 			resInfo.recource = Resources.Load("Music/"+resInfo.name,typeof(AudioClip)) as AudioClip;
 			break;
 		}
-		resInfo.Notify();
+		if (resInfo.recource != null)
+			resInfo.Notify();
 
     }
 
@@ -103,6 +104,8 @@ public class ResourcesDownloader : MonoBehaviour
         else
         {
             Debug.Log("Error load bundle - " + w.error + "  " + resInfo.type);
+            cache.Remove(resInfo.name);
+            resInfo.Notify();
         }
 
 		if(w != null)

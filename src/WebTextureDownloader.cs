@@ -27,9 +27,10 @@ public class WebTextureDownloader : MonoBehaviour
         WWW w = new WWW(img);
         yield return w;
 
-        if (w.error == null && w.texture != null)
+        Texture2D texture = w.error == null ? w.texture : null;
+        if (texture != null)
         {
-            if (callback != null) callback(w.texture, null);
+            if (callback != null) callback(texture, null);
         }
         else
         {

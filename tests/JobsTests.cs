@@ -192,6 +192,10 @@ public class JobsTests
     public void The_lobby_gets_its_tracks_once_plays_one_and_its_video_button_follows_the_ads()
     {
         string[] tracks = { "1", "2", "3", "4", "5", "6", "7" };
+        // Offline at the start, the tracks fail and none is kept.
+        Run("offline", "wait 1");
+        Assert.Equal(new[] { "1" }, AssetsDownloader.LobbySounds);
+        Boot();
         Guest();
         Assert.Equal(tracks, AssetsDownloader.LobbySounds.OrderBy(s => s));
         Assert.Superset(new HashSet<string>(tracks.Skip(1)), new HashSet<string>(ResourcesManager.instance.sounds.Select(c => c.name)));
@@ -238,16 +242,24 @@ public class JobsTests
         Assert.Empty(AssetsDownloader.DownloadTasks);
         Assert.Null(Commands.Find("progress2"));
 
-        // The connection lost in the middle: retry resumes at the failed file.
+        // Left after 12 files, the download starts again at the 13th.
+        string game2 = Path.Combine(Application.persistentDataPath, "game2");
         Run("click game2");
-        while (Get<UISlider>("progress2").value == 0)
+        for (int i = 0; i < 100 && (!Directory.Exists(game2) || Directory.GetFiles(game2).Length < 12); i++)
+        {
+            Run("wait 0.05");
+        }
+        Run("offline", "wait 1", "click leave", "wait 1", "online", "click game2");
+
+        // The connection lost in the middle: retry resumes at the failed file.
+        for (int i = 0; i < 100 && Directory.GetFiles(game2).Length < 14; i++)
         {
             Run("wait 0.05");
         }
         Run("offline", "wait 1");
         Assert.Equal("wnd_connection_lost", Window());
         Run("online", "click retry", "wait 10");
-        Assert.Equal(16, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "game2")).Length);
+        Assert.Equal(16, Directory.GetFiles(game2).Length);
         Assert.True(World.GetBool("finish_download_2"));
         Assert.Null(Commands.Find("download2"));
         Run("click game2", "wait 1");
@@ -279,10 +291,20 @@ public class JobsTests
 
         // With a fresh cache the next lobby shows the button with no new request.
         Run("back", "wait 1", "click play", "wait 1", "back", "wait 1");
-        PromoCacher.OnPromoReady -= count;
         Assert.Equal(EScreen.lobby, Screen());
         Assert.Equal(1, ready);
         Assert.NotNull(Commands.Find("promo_button"));
+
+        // Once the cache is old, an image that fails leaves the others cached and still ends the caching.
+        PlayerPrefs.DeleteKey(PromoController.TIMER_KEY);
+        string promo = Path.Combine(AppContext.BaseDirectory, "promo");
+        WWW.RegisterServer(PromoServer.Host, url => url.EndsWith("gem_rush.png") ? null : File.ReadAllBytes(Path.Combine(promo, Path.GetFileName(url.Split('?')[0]))));
+        Run("click play", "wait 1", "back", "wait 1");
+        PromoServer.Register();
+        PromoCacher.OnPromoReady -= count;
+        Assert.Equal(2, ready);
+        Assert.Null(Commands.Find("Temp promo cacher"));
+        Assert.Equal(2, Directory.GetFiles(PromoController.FullPath).Length);
     }
 
     [Fact]
@@ -591,6 +613,19 @@ public class JobsTests
         Assert.Null(Commands.Find("saleRes Downloader"));
         Assert.Contains("Error load bundle - ", log.ToString());
         Assert.Null(missing.mainTexture);
+        // Each request is answered once, after its bundle failed; an atlas left while it loads unloads.
+        int answers = 0;
+        ResourcesDownloader.Download("sale", EResourceType.texture, (sender, e) => answers++);
+        GameObject badge = new GameObject("badge");
+        badge.SetActive(false);
+        badge.AddComponent<UIAtlas>().spriteMaterial = new Material(Shader.Find("Unlit/Transparent Colored"));
+        badge.AddComponent<UIAtlasDownloader>().atlas_name = "badge";
+        badge.SetActive(true);
+        UnityEngine.Object.DestroyImmediate(badge);
+        Assert.Equal(0, answers);
+        Run("wait 0.2");
+        Assert.Equal(1, answers);
+        Assert.DoesNotContain("NullReferenceException", log.ToString());
 
         object image = null;
         WebTextureDownloader.Download("http://" + PromoServer.Host + "/gem_rush.png", (sender, e) => image = sender);
