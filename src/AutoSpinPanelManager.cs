@@ -12,11 +12,17 @@ public class AutoSpinPanelManager : MonoBehaviour
 
     bool canShowPanel = true;
 
+    /// <summary>
+    /// Spins left of the chosen count; 0 while auto-spin runs until stopped or is off.
+    /// </summary>
+    int spinsLeft = 0;
+
     void Awake()
     {
         UISlotController.OnSpinCancelEvent += OnSpinCancelEvent;
         UISlotController.OnSpinEvent += OnSpinEvent;
         UISlotController.OnStopEvent += OnStopEvent;
+        UISpinButton.OnAutoSpinModeEvent += OnAutoSpinModeEvent;
     }
 
     void OnSpinCancelEvent()
@@ -28,11 +34,21 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         // Stays false from spin start until stop or cancel, so OpenPanel does nothing mid-spin.
         canShowPanel = false;
+        // The last counted spin turns auto-spin off, so it settles as a plain spin.
+        if (UISpinButton.AutoMode && spinsLeft > 0 && --spinsLeft == 0)
+            UISpinButton.AutoMode = false;
     }
 
     void OnStopEvent()
     {
         canShowPanel = true;
+    }
+
+    void OnAutoSpinModeEvent(bool autoSpin)
+    {
+        // However auto-spin ends, a count left over must not limit the next one.
+        if (!autoSpin)
+            spinsLeft = 0;
     }
 
     // Start is called before the first frame update
@@ -45,6 +61,7 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         ClosePanel();
         UISpinButton.AutoMode = true;
+        spinsLeft = 25;
         UISlotController.instance.Spin();
     }
 
@@ -52,6 +69,7 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         ClosePanel();
         UISpinButton.AutoMode = true;
+        spinsLeft = 50;
         UISlotController.instance.Spin();
     }
 
@@ -59,6 +77,7 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         ClosePanel();
         UISpinButton.AutoMode = true;
+        spinsLeft = 100;
         UISlotController.instance.Spin();
     }
 
@@ -66,6 +85,7 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         ClosePanel();
         UISpinButton.AutoMode = true;
+        spinsLeft = 200;
         UISlotController.instance.Spin();
     }
 
@@ -73,6 +93,7 @@ public class AutoSpinPanelManager : MonoBehaviour
     {
         ClosePanel();
         UISpinButton.AutoMode = true;
+        spinsLeft = 0;
         UISlotController.instance.Spin();
     }
 
@@ -110,5 +131,13 @@ public class AutoSpinPanelManager : MonoBehaviour
         // Deactivated only after the slide-out ends, so the animation stays visible.
         panel.gameObject.SetActive(false);
         boxCollider.enabled = false;
+    }
+
+    void OnDestroy()
+    {
+        UISlotController.OnSpinCancelEvent -= OnSpinCancelEvent;
+        UISlotController.OnSpinEvent -= OnSpinEvent;
+        UISlotController.OnStopEvent -= OnStopEvent;
+        UISpinButton.OnAutoSpinModeEvent -= OnAutoSpinModeEvent;
     }
 }

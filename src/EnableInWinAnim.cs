@@ -10,7 +10,7 @@ public class EnableInWinAnim : MonoBehaviour
 		if(GetComponent<SpriteRenderer>() != null)
         {
 			Sprite win_sprite = GetComponent<SpriteRenderer>().sprite;
-			if(win_sprite.rect.size == new Vector2(2,2))
+			if(win_sprite.rect.size.x <= 2 && win_sprite.rect.size.y <= 2)
             {
 				gameObject.SetActive(false);
 			}

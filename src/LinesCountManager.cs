@@ -20,6 +20,8 @@ public class LinesCountManager : MonoBehaviour
     {
         SetLinesCountContent();
 
+        // Called again on every slot config, so the handler is taken off before it is added.
+        Player.onLevelUpdated -= OnLevelUp;
         Player.onLevelUpdated += OnLevelUp;
     }
 

@@ -20,7 +20,7 @@ public class QAPanel : MonoBehaviour {
 	{
 		string clip = UISlotController.feedbackClipNames[feedbackNum];
 		feedbackNum++;
-		if(feedbackNum == UISlotController.feedbackClipNames.Length - 1)
+		if(feedbackNum == UISlotController.feedbackClipNames.Length)
 		{
 			feedbackNum = 0;
 		}

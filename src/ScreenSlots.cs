@@ -122,6 +122,7 @@ public class ScreenSlots : ScreenBase
 					UISlotController.instance.winSprite = sprite;
 					break;
 				case "GameMusic.mp3":
+					Destroy(texture);
 					StartCoroutine(loadSound(el, true));
 					break;
 				case "Big_Win.mp3":
@@ -129,7 +130,12 @@ public class ScreenSlots : ScreenBase
 				case "Mega_Win.mp3":
 				case "Win_Double.mp3":
 				case "Win.mp3":
+					Destroy(texture);
 					StartCoroutine(loadSound(el));
+					break;
+				default:
+					// No use for the texture made for this file.
+					Destroy(texture);
 					break;
             }
 
@@ -137,9 +143,9 @@ public class ScreenSlots : ScreenBase
 	}
 
 	/// <summary>
-	/// Loads an mp3 as a streamed clip and waits until it is loaded. It then replaces the clip of
-	/// the same name in ResourcesManager.sounds and names the new one the file name up to the first
-	/// dot ("Big_Win.mp3" becomes "Big_Win").
+	/// Loads an mp3 as a streamed clip and waits until it is loaded or has failed. A loaded one
+	/// replaces the clip of the same name in ResourcesManager.sounds and is named the file name up
+	/// to the first dot ("Big_Win.mp3" becomes "Big_Win").
 	/// </summary>
 	private System.Collections.IEnumerator loadSound(string el, bool background = false)
 	{
@@ -151,8 +157,17 @@ public class ScreenSlots : ScreenBase
 		AudioClip myAudioClip = fileReq.GetAudioClip(false, true);
 		yield return new WaitUntil(() =>
 		{
-			return myAudioClip.loadState == AudioDataLoadState.Loaded;
+			return myAudioClip.loadState == AudioDataLoadState.Loaded || myAudioClip.loadState == AudioDataLoadState.Failed;
 		});
+		// A file that cannot be decoded leaves the clip of that name as it was.
+		if (myAudioClip.loadState == AudioDataLoadState.Failed)
+		{
+			if (background)
+			{
+				SoundManager.PlayBgMusic(soundName, 1f);
+			}
+			yield break;
+		}
 
 		foreach (var soundClip in ResourcesManager.instance.sounds)
 		{

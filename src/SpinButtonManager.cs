@@ -39,8 +39,8 @@ public class SpinButtonManager : MonoBehaviour
 
     /// <summary>
     /// A short tap spins on release. Holding longer than pressedTime turns on auto-spin and spins
-    /// from Update. A press while auto-spin is on turns it off. The release branch always calls
-    /// SendSpin, whichever of these happened.
+    /// from Update. A press while auto-spin is on turns it off. The release spins only after a short
+    /// tap, since both of these clear isPressed.
     /// </summary>
     void OnPress(bool pressed)
     {
@@ -59,7 +59,8 @@ public class SpinButtonManager : MonoBehaviour
         {
             pressBegin = 0;
 
-            SendSpin();
+            if (isPressed)
+                SendSpin();
         }
         isPressed = pressed;
     }

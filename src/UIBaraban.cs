@@ -221,14 +221,21 @@ public class UIBaraban : MonoBehaviour
     void OnApplicationPause(bool pauseStatus)
     {
         // Freezes the tween while the app is in the background. countTime false keeps the stop
-        // from starting on return.
+        // from starting on return. The resume gives back what the pause found: countTime is
+        // shared, so each reel keeps the value it found and the countdown runs again only if it ran
+        // before; reels frozen by a connection window stay frozen.
         isPaused = pauseStatus;
 
         if (gameObject.GetComponent<TweenValue>())
         {
-            countTime = !isPaused;
+            if (isPaused)
+            {
+                countTimeOnPause = countTime;
+                tweenOnPause = gameObject.GetComponent<TweenValue>().enabled;
+            }
+            countTime = !isPaused && (countTime || countTimeOnPause);
 
-            gameObject.GetComponent<TweenValue>().enabled = !isPaused;
+            gameObject.GetComponent<TweenValue>().enabled = !isPaused && tweenOnPause;
         }
     }
 
@@ -328,6 +335,8 @@ public class UIBaraban : MonoBehaviour
     
 
     bool isPaused = false;
+    bool countTimeOnPause = false;
+    bool tweenOnPause = false;
 
 
 

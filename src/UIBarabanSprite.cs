@@ -116,10 +116,12 @@ public class UIBarabanSprite : UISprite
         this.markAnimation.framesPerSecond = fps;
         this.markAnimation.ResetToBeginning();
         
-        // After 0.1 s the base sprite switches to the animation's sprite name.
+        // After 0.1 s the base sprite switches to the animation's sprite name, unless a spin has
+        // reset the cell and destroyed the animation meanwhile.
         yield return new WaitForSeconds(0.1f);
 
-        this.spriteName = m_markInfo.animationInfo.sprite;
+        if (this.markAnimation != null)
+            this.spriteName = m_markInfo.animationInfo.sprite;
     }
 
     private void ResetAnimation()

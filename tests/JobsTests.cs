@@ -354,10 +354,10 @@ public class JobsTests
         {
             Run("wait 0.05");
         }
-        Run("press spin", "release spin", "wait 5");
+        Run("press spin", "wait 5");
         Assert.False(UISpinButton.AutoMode);
         float spun = P.get_experience();
-        Run("wait 3");
+        Run("release spin", "wait 3");
         Assert.Equal(spun, P.get_experience());
         Assert.True(Get<Collider>("bet_plus").enabled);
 
@@ -367,6 +367,13 @@ public class JobsTests
         Run("back", "wait 5");
         Assert.False(UISpinButton.AutoMode);
         Assert.Equal(EScreen.slots, Screen());
+
+        // A counted option stops after its last spin and leaves the button to the player.
+        int spins = AudioSource.playedClips.Count;
+        Run("click auto", "wait 0.5", "click auto_25", "wait 90");
+        Assert.Equal(25, AudioSource.playedClips.Skip(spins).Count(c => c == "Spin Button"));
+        Assert.False(UISpinButton.AutoMode);
+        Assert.True(Get<UIButton>("spin").isEnabled);
     }
 
     [Fact]

@@ -163,6 +163,13 @@ public class StateTests
         Assert.Equal(3, Spin(slot));
         EngineLoop.Tick(0.05f);
         Assert.False(slot.isUploadSucceed);
+        // Sent to the background and back meanwhile: the reels stay frozen and the countdown off.
+        foreach (bool pause in new[] { true, false })
+        {
+            Array.ForEach(slot.barabans, b => b.gameObject.SendMessage("OnApplicationPause", pause));
+        }
+        Assert.False(UIBaraban.countTime);
+        Assert.False(slot.barabans[0].GetComponent<TweenValue>().enabled);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         EngineLoop.Tick(0.05f);
         Assert.True(slot.isUploadSucceed);

@@ -232,7 +232,7 @@ namespace UnityEngine
         public Texture GetTexture(string name) { return textures.TryGetValue(name, out Texture t) ? t : null; }
     }
 
-    public enum AudioDataLoadState { Loaded }
+    public enum AudioDataLoadState { Loaded, Failed }
 
     public class AudioClip : Object
     {
