@@ -131,7 +131,7 @@ public class ScreenLogin : ScreenBase
 				}, null);
 			}
 			// currentTask is the ContinueWith continuation, so it faults when a handler throws. A
-			// failed sign-in or read is returned from early inside the handlers instead.
+			// failed sign-in, reload, read or record write is met inside the handlers instead.
 			if (currentTask.IsFaulted)
 			{
 				openWindow = true;
@@ -202,7 +202,7 @@ public class ScreenLogin : ScreenBase
 			currentTask = auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
 				{
 					OnLoginComplete(task as Task<FirebaseUser>);
-				}, currentTokenSource.Token);
+				}, currentTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 		catch (System.Exception e)
 		{
@@ -227,7 +227,7 @@ public class ScreenLogin : ScreenBase
 			currentTask = auth.SignInAnonymouslyAsync().ContinueWith(task =>
 			{
 				OnLoginComplete(task as Task<FirebaseUser>);
-			}, currentTokenSource.Token);
+			}, currentTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 		catch (System.Exception e)
 		{
@@ -240,6 +240,8 @@ public class ScreenLogin : ScreenBase
 	{
 		if (authTask.IsFaulted || authTask.IsCanceled)
 		{
+			CancelLoading();
+			WindowManager.show_window(EGameWindow.wnd_error, null, null);
 			return;
 		}
 
@@ -299,7 +301,7 @@ public class ScreenLogin : ScreenBase
 			currentTask = World.user.ReloadAsync().ContinueWith<Coroutine>((task =>
 			{
 				return StartCoroutine(LoadingUsers(task));
-			}), currentTokenSource.Token);
+			}), currentTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 		else
 		{
@@ -313,6 +315,8 @@ public class ScreenLogin : ScreenBase
 		{
 			if (reloadTask.IsFaulted || reloadTask.IsCanceled)
 			{
+				CancelLoading();
+				WindowManager.show_window(EGameWindow.wnd_error, null, null);
 				yield break;
 			}
 		}
@@ -351,7 +355,7 @@ public class ScreenLogin : ScreenBase
 			currentTask = FirebaseDatabase.DefaultInstance.GetReference("users").GetValueAsync().ContinueWith<Coroutine>((task) =>
 			{
 				return StartCoroutine(LoadingUsersComplete(task as Task<DataSnapshot>));
-			}, currentTokenSource.Token);
+			}, currentTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 		catch (System.Exception e)
 		{
@@ -364,6 +368,8 @@ public class ScreenLogin : ScreenBase
 	{
 		if (getTask.IsFaulted || getTask.IsCanceled)
 		{
+			CancelLoading();
+			WindowManager.show_window(EGameWindow.wnd_error, null, null);
 			yield break;
 		}
 		DataSnapshot snapshot = getTask.Result;
@@ -405,7 +411,7 @@ public class ScreenLogin : ScreenBase
 								.Child("users")
 								.Child(SystemInfo.deviceUniqueIdentifier)
 								.Child("facebook_user")
-								.SetValueAsync(World.user.UserId).ContinueWith(task => {},
+								.SetValueAsync(World.user.UserId).ContinueWith(task => task.Wait(),
 									currentTokenSource.Token
 								);
 
@@ -473,13 +479,15 @@ public class ScreenLogin : ScreenBase
 						.SetRawJsonValueAsync(jsonString).ContinueWith((task) =>
 						{
 							SetNewUserComplete(task);
-						}, currentTokenSource.Token);
+						}, currentTokenSource.Token, TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 	}
 
 	public void SetNewUserComplete(Task setTask)
 	{
 		if (setTask.IsFaulted || setTask.IsCanceled)
 		{
+			CancelLoading();
+			WindowManager.show_window(EGameWindow.wnd_error, null, null);
 			return;
 		}
 		// Only Facebook accounts get the Remote Config bonus, and only when a new record is

@@ -161,6 +161,23 @@ public class JobsTests
         Assert.Equal("[u]LATER[/u]", Text("status"));
         Assert.True(Get<UIButton>("guest").isEnabled);
 
+        // A sign-in that fails (the Facebook session ends before it reaches the server) and a refused
+        // users read show the error window and give the buttons back.
+        FB.cancelLogin = false;
+        Run("offline", "click facebook", "wait 1");
+        FB.LogOut();
+        Run("online");
+        Assert.Equal("wnd_error", Window());
+        Assert.True(Get<UIButton>("guest").isEnabled);
+        Run("click ok", "wait 1", "click close", "wait 1");
+        Firebase.Database.FirebaseDatabase.refuseReads = true;
+        Run("click guest", "wait 12");
+        Firebase.Database.FirebaseDatabase.refuseReads = false;
+        Assert.Equal("wnd_error", Window());
+        Assert.True(Get<UIButton>("guest").isEnabled);
+        Assert.Null(Commands.Find("loading_bar"));
+        Run("click ok", "wait 1");
+
         Run("click guest", "offline", "wait 1");
         Assert.Equal("wnd_notification", Window());
         Run("click leave", "wait 1");

@@ -1,6 +1,7 @@
 // Stands in for Firebase.Database (FirebaseDatabase, DatabaseReference, DataSnapshot, ValueChangedEventArgs,
 // ServerValue): a working replacement of the server, a JSON tree kept in <persistentDataPath>/database.json
-// (read on first use for each path, written on each set). Its tasks wait while offline (see Online).
+// (read on first use for each path, written on each set). Its tasks wait while offline (see Online); a static
+// setting makes its reads fail (for tests).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +33,9 @@ namespace Firebase.Database
     public class FirebaseDatabase
     {
         public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
+
+        /// <summary>Host setting (tests): reads fail, as when the server's rules refuse them.</summary>
+        public static bool refuseReads;
 
         private readonly object sync = new object();
         private readonly List<KeyValuePair<string, EventHandler<ValueChangedEventArgs>>> listeners =
@@ -189,7 +193,7 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            return Online.Run(() => db.Read(path));
+            return Online.Run(() => FirebaseDatabase.refuseReads ? throw new InvalidOperationException("Permission denied.") : db.Read(path));
         }
 
         public Task SetValueAsync(object value)

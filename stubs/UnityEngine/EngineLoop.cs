@@ -1,6 +1,9 @@
 // Stand-in for Unity's player loop and Time (host API, not a Unity member): the host calls Tick(dt) for each
 // frame. A frame runs inside a Task on a single-thread TaskScheduler, so Task continuations made without a
-// scheduler during a frame run on this thread at the start of the next frame. Time is simulated.
+// scheduler during a frame run on this thread at the start of the next frame. During a frame the thread also has
+// a SynchronizationContext, as Unity's main thread does, whose Post queues onto that scheduler, so continuations
+// made with TaskScheduler.FromCurrentSynchronizationContext() run there too; a host thread with no context of its
+// own keeps it between frames. Time is simulated.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -31,6 +34,7 @@ namespace UnityEngine
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<KeyValuePair<Object, double>> pendingDestroys = new List<KeyValuePair<Object, double>>();
         static readonly MainThreadScheduler scheduler = new MainThreadScheduler();
+        static readonly MainThreadContext context = new MainThreadContext();
 
         /// <summary>The live GameObjects of the scene (registered prefabs are not in it).</summary>
         public static IEnumerable<GameObject> SceneObjects
@@ -49,6 +53,8 @@ namespace UnityEngine
             Input.NextFrame();
             var frame = new Task(Frame);
             frameThread = Thread.CurrentThread;
+            SynchronizationContext outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
             try
             {
                 frame.RunSynchronously(scheduler);
@@ -56,6 +62,7 @@ namespace UnityEngine
             finally
             {
                 frameThread = null;
+                SynchronizationContext.SetSynchronizationContext(outer ?? context);
             }
             if (frame.IsFaulted) ExceptionDispatchInfo.Capture(frame.Exception.InnerException).Throw();
         }
@@ -276,6 +283,11 @@ namespace UnityEngine
             internal void Post(Action action) { new Task(action).Start(this); }
 
             internal void Clear() { while (queue.TryDequeue(out Task _)) { } }
+        }
+
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) { scheduler.Post(() => d(state)); }
         }
     }
 }
