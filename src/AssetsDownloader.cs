@@ -111,8 +111,9 @@ public class AssetsDownloader : MonoBehaviour
                     Destroy(this);
                     yield break;
                 }
+                // The URL passed in was for the file just skipped.
+                metadataUrl = string.Format(baseMetadataUrl, num, names[count + countContinue]);
             }
-            metadataUrl = string.Format(baseMetadataUrl, num, names[count + countContinue]);
 
             WWW www = new WWW(metadataUrl);
             yield return www;
