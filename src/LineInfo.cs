@@ -140,10 +140,9 @@ public class LineInfo
         var line = line_go.AddComponent<UILineRenderer>();
         line.mainTexture = slotController.m_lines_manager.winLines;
         line.lineWidth = 10;
-        var lineComp = line.GetComponent<UILineRenderer>();
-        lineComp.applyGradient = true;
-        lineComp.gradientTop = Color.clear;
-        lineComp.gradientBottom = Color.clear;
+        line.applyGradient = true;
+        line.gradientTop = Color.clear;
+        line.gradientBottom = Color.clear;
         
         List<Vector3> points = new List<Vector3>();
 

@@ -70,12 +70,11 @@ public class QAPanel : MonoBehaviour {
 	public void bonus_game()
 	{
 		EGameWindow window = World.GetRandomGame();
-		EGameWindow window1 = window;
 		List<UIBarabanSprite> list = new List<UIBarabanSprite>();
 		list.Add(new UIBarabanSprite());
 		list.Add(new UIBarabanSprite());
 		list.Add(new UIBarabanSprite());
-		WindowManager.show_window(window1, list);
+		WindowManager.show_window(window, list);
 	}
 
 	public void level_up()

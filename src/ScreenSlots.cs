@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -46,8 +45,7 @@ public class ScreenSlots : ScreenBase
 
 		string game_path = path + Path.DirectorySeparatorChar + "game" + num + Path.DirectorySeparatorChar;
 		
-		string[] foundFiles = Directory.GetFiles(game_path);
-        string[] files = foundFiles ?? foundFiles.ToArray();
+		string[] files = Directory.GetFiles(game_path);
 
 		foreach (var el in files)
 		{

@@ -10,8 +10,7 @@ public class UIAtlasDownloader : MonoBehaviour
 
     void Awake()
     {
-        string name = atlas_name;
-        ResourcesDownloader.Download(name, EResourceType.atlas, OnDownload);
+        ResourcesDownloader.Download(atlas_name, EResourceType.atlas, OnDownload);
     }
 
     public void Replace()
@@ -46,7 +45,6 @@ public class UIAtlasDownloader : MonoBehaviour
         UIAtlas atlas = gameObject.GetComponent<UIAtlas>();
 		if(atlas != null)
 		{
-            string atlas_name = this.atlas_name;
 			atlas.spriteMaterial.mainTexture = null;
 			atlas.spriteMaterial = null;
             ResourcesDownloader.Unload(atlas_name, EResourceType.atlas);

@@ -307,7 +307,7 @@ public class UIBaraban : MonoBehaviour
         rotationMode = ERotationMode.stop_rotation;
         List<MarkInfo> newList = new List<MarkInfo>();
         //нужные метки в список
-        for (int i = 0, j = 5; i < j; ++i)
+        for (int i = 0; i < 5; ++i)
         {
             newList.Add(this.marksList[currentMarkInList]);
             currentMarkInList++;

@@ -43,7 +43,6 @@ public class UISpinButton : MonoBehaviour
 
   void SetAutoSpinMode()
   {
-    float speed = PlayerPrefs.GetFloat("SPEED", 0.0f);
     if (m_autoMode)
     {      
       labelSpin.text = "STOP";
@@ -110,8 +109,6 @@ public class UISpinButton : MonoBehaviour
     /// </summary>
     void OnCanStopEvent()
     {
-        float speed = PlayerPrefs.GetFloat("SPEED", 0.0f);
-
         if (!m_autoMode)
         {
             labelSpin.text = "STOP";

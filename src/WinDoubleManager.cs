@@ -119,8 +119,7 @@ public class WinDoubleManager : MonoBehaviour
 
   void start_blink_color()
   {
-    int b = Random.Range(0, 2);
-    blink_value = b == 1 ? true : false;
+    blink_value = Random.Range(0, 2) == 1;
     set_double_color();
   }
 
@@ -143,10 +142,9 @@ public class WinDoubleManager : MonoBehaviour
   {
         clk++;
         stop();
-        int a = Random.Range( 0,100 );
         // The outcome is shown through the label colour, and calc_result reads it back from that
         // colour.
-        win = a < 50;
+        win = Random.Range( 0,100 ) < 50;
         blink_value = win;
         set_double_color();
         calc_result();
@@ -154,8 +152,7 @@ public class WinDoubleManager : MonoBehaviour
 
   void calc_result()
   {
-    bool w = label.color == this.win_color ? true : false;
-    if(w)
+    if(label.color == this.win_color)
     {
       sart_won();
     }
