@@ -166,6 +166,6 @@ public class PromoCacher : MonoBehaviour
 
     private void SetTimer()
     {
-        PlayerPrefs.SetString(PromoController.TIMER_KEY, (DateTime.Now.AddHours(24)).ToBinary().ToString());
+        PlayerPrefs.SetString(PromoController.TIMER_KEY, (DateTime.Now.AddHours(PromoController.PROMO_HOURS)).ToBinary().ToString());
     }
 }

@@ -84,7 +84,7 @@ public class SlotModel
 		{
 			// Reels start 0.2 s apart and Stop staggers them by 0.15 s, so they move left to
 			// right.
-			ui_barabans[i].Spin(time_rotation + (float)i * 0.2f, 0.0f);
+			ui_barabans[i].Spin(time_rotation + i * 0.2f, 0.0f);
 		}
 	}
 
@@ -124,7 +124,7 @@ public class SlotModel
 	{
 		for (int i = 0; i < ui_barabans.Length; i++) 
 		{
-			ui_barabans[i].Stop(0.15f * (float)i);
+			ui_barabans[i].Stop(0.15f * i);
 		}
 	}
 

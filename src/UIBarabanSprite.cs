@@ -104,7 +104,7 @@ public class UIBarabanSprite : UISprite
         GameObject go = new GameObject("Animation");
         // The animation is a sibling under the reel at z -1, placed in front of the cell.
         go.transform.parent = this.transform.parent;
-        go.transform.localScale = (Vector3.one * 1);
+        go.transform.localScale = Vector3.one;
         go.transform.localPosition = this.transform.localPosition + new Vector3 (0,0, -1);  
 
         UISprite animationSprite = go.AddComponent<UISprite>();

@@ -29,7 +29,7 @@ public class UITextureDownloader : MonoBehaviour
 			if(texture != null)
 			{
 				texture.material = new Material(Shader.Find(transparent ? "Unlit/Transparent Colored" : "Unlit/Texture"));
-				texture.material.mainTexture = (Texture)(Texture2D)sender;
+				texture.material.mainTexture = (Texture2D)sender;
 				if(use_pixel_perfect)
 				{
 					texture.MakePixelPerfect();
