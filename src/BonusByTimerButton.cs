@@ -131,9 +131,9 @@ public class BonusByTimerButton : MonoBehaviour
         }
         else
         {
-            var cc = TweenColor.Begin(timerView.gameObject, 0.25f, Color.black);
-            cc.method = UITweener.Method.EaseInOut;
-            cc.style = UITweener.Style.PingPong;
+            var colorTween = TweenColor.Begin(timerView.gameObject, 0.25f, Color.black);
+            colorTween.method = UITweener.Method.EaseInOut;
+            colorTween.style = UITweener.Style.PingPong;
         }
 
         coinsParticles.SetActive(true);

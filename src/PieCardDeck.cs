@@ -13,10 +13,10 @@ public class PieCardDeck : CardDeckInterface
         {
             // Fraction of a full turn for card i; with Size() 4 and offsett 0, card 1 sits at a
             // quarter turn.
-            float angel = (i - offsett) / (Size()) * Mathf.PI * 2f;
+            float angle = (i - offsett) / (Size()) * Mathf.PI * 2f;
 
             // Negating by radius puts card 0 at (0, -radius); z adds 0.001·radius per card.
-            Vector3 pos = new Vector3(Mathf.Sin(angel), Mathf.Cos(angel), i * -0.001f) * -radius;
+            Vector3 pos = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), i * -0.001f) * -radius;
 
             if (cards[i] != null)
             {
@@ -38,29 +38,29 @@ public class PieCardDeck : CardDeckInterface
             return;
 
         // Eased in degrees with LerpAngle, e.g. 4 cards and index 1 gives 90.
-        float targetAngel = index / (float)cards.Count * 360f;
-        float cardAngel = offsett / cards.Count * 360f;
+        float targetAngle = index / (float)cards.Count * 360f;
+        float cardAngle = offsett / cards.Count * 360f;
 
-        if (cardAngel != targetAngel)
+        if (cardAngle != targetAngle)
         {
-            if (cardAngel < targetAngel)
+            if (cardAngle < targetAngle)
             {
-                cardAngel = Mathf.LerpAngle(cardAngel, targetAngel, 0.1f * cardMoveSpeed);
+                cardAngle = Mathf.LerpAngle(cardAngle, targetAngle, 0.1f * cardMoveSpeed);
 
                 // Snaps once within 0.01 degrees so the easing ends.
-                if (targetAngel - cardAngel < 0.01f)
-                    cardAngel = targetAngel;
+                if (targetAngle - cardAngle < 0.01f)
+                    cardAngle = targetAngle;
             }
 
-            if (cardAngel > targetAngel)
+            if (cardAngle > targetAngle)
             {
-                cardAngel = Mathf.LerpAngle(cardAngel, targetAngel, 0.1f * cardMoveSpeed);
+                cardAngle = Mathf.LerpAngle(cardAngle, targetAngle, 0.1f * cardMoveSpeed);
 
-                if (cardAngel - targetAngel < 0.01f)
-                    cardAngel = targetAngel;
+                if (cardAngle - targetAngle < 0.01f)
+                    cardAngle = targetAngle;
             }
 
-            offsett = cardAngel / 360 * cards.Count;
+            offsett = cardAngle / 360 * cards.Count;
         }
     }
 }

@@ -494,9 +494,9 @@ public class ScreenLogin : ScreenBase
 		// written. "{0:0.##}" shows at most two decimals, so 1000.0 prints as "1000".
 		if (!World.user.IsAnonymous)
 		{
-			ConfigValue delValue = FirebaseRemoteConfig.GetValue("facebook_login_bonus");
-			World.player.update_monets((float)delValue.DoubleValue);
-        	WindowManager.show_window(EGameWindow.wnd_bonus, "CONGRATULATIONS!\nYOU WON [00afc6][b]" + string.Format("{0:0.##}", delValue.DoubleValue) + "[/b][-] COINS\nFOR LOG-IN WITH FACEBOOK!", null);
+			ConfigValue bonusValue = FirebaseRemoteConfig.GetValue("facebook_login_bonus");
+			World.player.update_monets((float)bonusValue.DoubleValue);
+        	WindowManager.show_window(EGameWindow.wnd_bonus, "CONGRATULATIONS!\nYOU WON [00afc6][b]" + string.Format("{0:0.##}", bonusValue.DoubleValue) + "[/b][-] COINS\nFOR LOG-IN WITH FACEBOOK!", null);
 		}
 		ScreenManager.load_screen(EScreen.lobby);
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class TweenMark : IgnoreTimeScale
 {
-    private float startTime;
+    private float elapsedTime;
     private float playTime;
     AnimationCurve curve;
     Vector3 m_scale = Vector3.one;
@@ -20,10 +20,10 @@ public class TweenMark : IgnoreTimeScale
     GameObject shine;
 	void Update()
 	{
-        float deltatTime = UpdateRealTimeDelta();
+        float deltaTime = UpdateRealTimeDelta();
 
-        startTime += deltatTime;
-        transform.localScale = m_scale * curve.Evaluate(startTime);
+        elapsedTime += deltaTime;
+        transform.localScale = m_scale * curve.Evaluate(elapsedTime);
         if (!isTweenPos)
         {
             // Above 5 % enlargement, the symbol goes to depth 1 and the shine slides from (-100,
@@ -55,7 +55,7 @@ public class TweenMark : IgnoreTimeScale
 
         // playTime is the latest key time on the curve. When it is reached, the sprite is snapped
         // back to its native size and the tween removes itself.
-        if (startTime >= playTime)
+        if (elapsedTime >= playTime)
         {
             GetComponent<UIBarabanSprite>().MakePixelPerfect();
             Destroy(this);

@@ -457,7 +457,7 @@ public class UIBaraban : MonoBehaviour
                             {
                                 openWindow = true;
 
-                                List<CancellationTokenSource> temp = new List <CancellationTokenSource>();
+                                List<CancellationTokenSource> tokenSources = new List <CancellationTokenSource>();
 
                                 for (int j = 0; j < World.player.currentTasks.Length; j++)
                                 { 
@@ -466,7 +466,7 @@ public class UIBaraban : MonoBehaviour
                                     // currentTasks.
                                     if (World.player.currentTokenSources[j] != null )
                                     {
-                                        temp.Add(World.player.currentTokenSources[j]);
+                                        tokenSources.Add(World.player.currentTokenSources[j]);
                                     }
                                 }
 
@@ -476,7 +476,7 @@ public class UIBaraban : MonoBehaviour
 
                                 // The actions are, in order: return to login, close the window,
                                 // retry, and freeze the reels.
-                                WindowManager.show_window(EGameWindow.wnd_connection_lost, new object[] { temp, 
+                                WindowManager.show_window(EGameWindow.wnd_connection_lost, new object[] { tokenSources, 
                                                           new UnityAction(() => OnCancel()), 
                                                           new UnityAction(() => {openWindow = false; isAddDistance = false;}),
                                                           new UnityAction(() => OnRetry()),

@@ -25,30 +25,30 @@ public class UIBarabanTools
 
         Vector3 pos = Vector3.zero;
 
-        float _temp = 0;
+        float step = 0;
 
         switch (baraban.rotateDirection)
         {
             case ERotateDirection.Down:
                 // Example: height 510 and 3 marks give a step of 170. For Down, idx 0 sits at
                 // finish (-340) and idx 1 at -170.
-                _temp = baraban.visible_size.y/baraban.sprite_count;
-                pos.y = baraban.finish_position.y + _temp * (idx);
+                step = baraban.visible_size.y/baraban.sprite_count;
+                pos.y = baraban.finish_position.y + step * (idx);
                 break;
 
             case ERotateDirection.Up:
-                _temp = baraban.visible_size.y / baraban.sprite_count;
-                pos.y = baraban.finish_position.y - _temp * (idx);
+                step = baraban.visible_size.y / baraban.sprite_count;
+                pos.y = baraban.finish_position.y - step * (idx);
                 break;
 
             case ERotateDirection.Left:
-                _temp = baraban.visible_size.x / baraban.sprite_count;
-                pos.x = baraban.finish_position.x + _temp * (idx);
+                step = baraban.visible_size.x / baraban.sprite_count;
+                pos.x = baraban.finish_position.x + step * (idx);
                 break;
 
             case ERotateDirection.Right:
-                _temp = baraban.visible_size.x / baraban.sprite_count;
-                pos.x = baraban.finish_position.x - _temp * (idx);
+                step = baraban.visible_size.x / baraban.sprite_count;
+                pos.x = baraban.finish_position.x - step * (idx);
                 break;
         }
 

@@ -149,18 +149,18 @@ public class UISpinButton : MonoBehaviour
       button.isEnabled = false;
       foreach( Transform t in button.transform )
       {
-                TMPro.TextMeshPro a;
-                if (a = t.GetComponent<TMPro.TextMeshPro>())
-                    a.enableVertexGradient = false;
+                TMPro.TextMeshPro label;
+                if (label = t.GetComponent<TMPro.TextMeshPro>())
+                    label.enableVertexGradient = false;
       }
 
     } else {
             button.isEnabled = true;
             foreach (Transform t in button.transform)
             {
-                TMPro.TextMeshPro a;
-                if (a = t.GetComponent<TMPro.TextMeshPro>())
-                    a.enableVertexGradient = true;
+                TMPro.TextMeshPro label;
+                if (label = t.GetComponent<TMPro.TextMeshPro>())
+                    label.enableVertexGradient = true;
             }
         }
   }
