@@ -42,7 +42,7 @@ public class Pointer : MonoBehaviour
 }
 
 /// <summary>
-/// The commands of DESIGN.md ("The example's commands"). Run returns false on `quit`.
+/// The example's commands, one per line. Run returns false on `quit`.
 /// </summary>
 public static class Commands
 {

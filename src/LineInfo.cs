@@ -161,12 +161,12 @@ public class LineInfo
             points.Add(pos);
         }
 
-        // bool first in list, so adding it with x - 200
+        // The line starts 200 left of the first reel's point...
         Vector3 v = points[0];
         v.x -= 200;
         points.Insert(0, v);
 
-        // bool last in list, so adding it with x + 200
+        // ...and ends 200 right of the last one.
         Vector3 vLast = points[points.Count - 1];
         vLast.x += 200;
         points.Add(vLast);

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The jobs of JOBS.md as a player runs them: the example's scene (Scene.Boot), its commands and the
+/// The game's jobs as a player runs them: the example's scene (Scene.Boot), its commands and the
 /// frame loop, from the click that starts a job to what the screen, the log or the database shows.
 /// </summary>
 public class JobsTests

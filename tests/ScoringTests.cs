@@ -3,7 +3,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 11's scoring: vk1 read by SlotConfig into a SlotModel as the slot does, a SpinResult filled
+/// Line scoring: vk1 read by SlotConfig into a SlotModel as the slot does, a SpinResult filled
 /// with chosen marks on payline 1 (the middle row) and scored by CalculateWonResult.
 /// </summary>
 public class ScoringTests
