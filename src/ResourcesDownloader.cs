@@ -18,8 +18,6 @@ public class ResourcesDownloader : MonoBehaviour
     {
         if (res_name == string.Empty) return;
 
-        ResourceInfo resInfo = null;
-
         if (cache.ContainsKey(res_name))
         {
             if (cache[res_name].recource != null)
@@ -33,7 +31,7 @@ public class ResourcesDownloader : MonoBehaviour
             return;
         }
 
-        resInfo = new ResourceInfo(res_name, res_type, callback);
+        ResourceInfo resInfo = new ResourceInfo(res_name, res_type, callback);
         cache.Add(res_name, resInfo);
 
         DownloadFromResources(resInfo);

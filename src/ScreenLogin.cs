@@ -3,7 +3,6 @@ using System.Threading;
 using System.Collections.Generic;
 using Firebase.Auth;
 using Firebase.Database;
-using Firebase;
 using Firebase.RemoteConfig;
 using UnityEngine;
 using System.Threading.Tasks;
@@ -449,7 +448,6 @@ public class ScreenLogin : ScreenBase
 		}
 		else
 		{
-			FirebaseApp myRef = FirebaseApp.DefaultInstance;
 			SetNewUser();
 		}
 	}
