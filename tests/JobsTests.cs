@@ -39,6 +39,17 @@ public class JobsTests
         }
     }
 
+    /// <summary>
+    /// Runs frames until done holds, for at most 5 s.
+    /// </summary>
+    static void WaitUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+        {
+            Run("wait 0.05");
+        }
+    }
+
     static T Get<T>(string name)
     {
         return Commands.Find(name).GetComponent<T>();
@@ -262,17 +273,11 @@ public class JobsTests
         // Left after 12 files, the download starts again at the 13th.
         string game2 = Path.Combine(Application.persistentDataPath, "game2");
         Run("click game2");
-        for (int i = 0; i < 100 && (!Directory.Exists(game2) || Directory.GetFiles(game2).Length < 12); i++)
-        {
-            Run("wait 0.05");
-        }
+        WaitUntil(() => Directory.Exists(game2) && Directory.GetFiles(game2).Length >= 12);
         Run("offline", "wait 1", "click leave", "wait 1", "online", "click game2");
 
         // The connection lost in the middle: retry resumes at the failed file.
-        for (int i = 0; i < 100 && Directory.GetFiles(game2).Length < 14; i++)
-        {
-            Run("wait 0.05");
-        }
+        WaitUntil(() => Directory.GetFiles(game2).Length >= 14);
         Run("offline", "wait 1");
         Assert.Equal("wnd_connection_lost", Window());
         Run("online", "click retry", "wait 10");
@@ -389,10 +394,7 @@ public class JobsTests
         Assert.True(P.get_experience() >= 3 * stake - 0.001f);
 
         // A press reaches the button only while it takes one.
-        while (!Get<UIButton>("spin").isEnabled)
-        {
-            Run("wait 0.05");
-        }
+        WaitUntil(() => Get<UIButton>("spin").isEnabled);
         Run("press spin", "wait 5");
         Assert.False(UISpinButton.AutoMode);
         float spun = P.get_experience();
